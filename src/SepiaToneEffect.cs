@@ -2,7 +2,7 @@ using UnityEngine;
 
 [ExecuteInEditMode]
 [AddComponentMenu("Image Effects/Sepia Tone")]
-public class SepiaToneEffect : ImageEffectBase
+public class SepiaToneEffect : WeltarexImageEffectBase
 {
 	// Called by the camera to apply the image effect
 	void OnRenderImage (RenderTexture source, RenderTexture destination) {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 [ExecuteInEditMode]
 [AddComponentMenu ("Image Effects/Twirl")]
-public class TwirlEffect : ImageEffectBase
+public class TwirlEffect : WeltarexImageEffectBase
 {	
 	public Vector2 radius = new Vector2(0.3f,0.3f);
 	public float angle = 50;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 [ExecuteInEditMode]
 [AddComponentMenu ("Image Effects/Vortex")]
-public class VortexEffect : ImageEffectBase
+public class VortexEffect : WeltarexImageEffectBase
 {
 	public Vector2 radius = new Vector2(0.4f,0.4f);
 	public float angle = 50;

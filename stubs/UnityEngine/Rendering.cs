@@ -1,0 +1,181 @@
+// Stand-in for the Unity engine's lights, renderers, materials, textures, cameras and image
+// pass: values are kept, nothing is drawn; a camera hands its frame through its effects'
+// OnRenderImage. Written from what the game's scripts call; not the engine's code.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct Vector4
+	{
+		public float x, y, z, w;
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+	}
+
+	public static class RenderSettings
+	{
+		public static Color ambientLight = Color.black;
+		public static Color fogColor = Color.black;
+	}
+
+	public static class SystemInfo
+	{
+		/// Host side: whether this machine runs image effects.
+		public static bool supportsImageEffects = true;
+	}
+
+	public class Texture : Object { }
+	public class Texture2D : Texture
+	{
+		public int width, height;
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	/// A frame image: what it was copied from and through which material.
+	public class RenderTexture : Texture
+	{
+		public RenderTexture source;
+		public Material material;
+	}
+
+	public class Material : Object
+	{
+		public Color color = Color.white;
+		public Vector2 mainTextureScale = new Vector2(1f, 1f);
+		public Vector2 mainTextureOffset;
+		public Texture mainTexture;
+		readonly Dictionary<string, float> mFloats = new Dictionary<string, float>();
+		readonly Dictionary<string, Vector4> mVectors = new Dictionary<string, Vector4>();
+
+		public Material() { }
+		public Material(Material source)
+		{
+			name = source.name;
+			color = source.color;
+			mainTextureScale = source.mainTextureScale;
+			mainTextureOffset = source.mainTextureOffset;
+			mainTexture = source.mainTexture;
+			foreach (var pair in source.mFloats) mFloats[pair.Key] = pair.Value;
+			foreach (var pair in source.mVectors) mVectors[pair.Key] = pair.Value;
+		}
+		public void SetFloat(string name, float value) { mFloats[name] = value; }
+		public float GetFloat(string name) { float v; return mFloats.TryGetValue(name, out v) ? v : 0f; }
+		public void SetVector(string name, Vector4 value) { mVectors[name] = value; }
+		public Vector4 GetVector(string name) { Vector4 v; return mVectors.TryGetValue(name, out v) ? v : new Vector4(); }
+	}
+
+	public static class Graphics
+	{
+		/// Copies source into destination through the material; no shader runs.
+		public static void Blit(RenderTexture source, RenderTexture dest, Material mat)
+		{
+			if (dest == null) return;
+			dest.source = source;
+			dest.material = mat;
+		}
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material sharedMaterial;
+		/// The renderer's own copy of its material, made on first use.
+		public Material material
+		{
+			get
+			{
+				if (!mOwnMaterial)
+				{
+					mOwnMaterial = sharedMaterial ? new Material(sharedMaterial) : new Material();
+					sharedMaterial = mOwnMaterial;
+				}
+				return mOwnMaterial;
+			}
+			set { sharedMaterial = mOwnMaterial = value; }
+		}
+		Material mOwnMaterial;
+	}
+
+	public class LineRenderer : Renderer
+	{
+		public Vector3[] positions = new Vector3[2];
+		public Color startColor = Color.white, endColor = Color.white;
+		public float startWidth = 1f, endWidth = 1f;
+
+		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
+		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+	}
+
+	public class ParticleSystem : Component
+	{
+		/// Particles emitted so far.
+		public int emitted;
+		public void Emit(int count) { emitted += count; }
+	}
+
+	public enum LightType { Spot, Directional, Point }
+
+	public class Light : Behaviour
+	{
+		public LightType type = LightType.Point;
+		public float intensity = 1f;
+		public Color color = Color.white;
+		public float range = 10f;
+		public float spotAngle = 30f;
+	}
+
+	public class Camera : Behaviour
+	{
+		public float fieldOfView = 60f;
+		public float nearClipPlane = 0.3f;
+		public float farClipPlane = 1000f;
+		/// The last frame this camera finished, after its image effects.
+		public RenderTexture image;
+
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera cam in World.All<Camera>()) if (cam.enabled && cam.tag == "MainCamera") return cam;
+				return null;
+			}
+		}
+
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
+
+		public Ray ViewportPointToRay(Vector3 position)
+		{
+			float tan = Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			Vector3 local = new Vector3((position.x * 2f - 1f) * tan * aspect, (position.y * 2f - 1f) * tan, 1f);
+			Vector3 dir = transform.TransformDirection(local);
+			return new Ray(transform.position + dir.normalized * nearClipPlane, dir);
+		}
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			return ViewportPointToRay(new Vector3(position.x / Screen.width, position.y / Screen.height, 0f));
+		}
+
+		/// The frame's drawing pass: each enabled camera's frame goes through the OnRenderImage of
+		/// its enabled behaviours, in order.
+		internal static void RenderAll()
+		{
+			foreach (Camera cam in World.All<Camera>())
+			{
+				if (!cam.enabled) continue;
+				RenderTexture frame = new RenderTexture();
+				foreach (Component c in cam.gameObject.mComponents.ToArray())
+				{
+					MonoBehaviour mb = c as MonoBehaviour;
+					if (!mb || !mb.enabled || !mb.mAwoken) continue;
+					System.Reflection.MethodInfo m = World.Find(mb.GetType(), "OnRenderImage", 2);
+					if (m == null) continue;
+					RenderTexture dest = new RenderTexture();
+					World.Invoke(mb, m, new object[] { frame, dest });
+					frame = dest;
+				}
+				cam.image = frame;
+			}
+		}
+	}
+}
