@@ -47,6 +47,8 @@ namespace UnityEngine
 			mStopped = false;
 			return true;
 		}
+		/// A disabled agent leaves the mesh and drops its path.
+		internal override void EnabledChanged() { if (!enabled) mHasPath = false; }
 		public void Stop() { mStopped = true; }
 		public void Resume() { mStopped = false; }
 

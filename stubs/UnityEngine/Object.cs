@@ -174,7 +174,8 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		bool mEnabled = true;
-		public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
+		public bool enabled { get { return mEnabled; } set { if (mEnabled != value) { mEnabled = value; EnabledChanged(); } } }
+		internal virtual void EnabledChanged() { }
 		public bool isActiveAndEnabled { get { return mEnabled && gameObject.activeInHierarchy; } }
 	}
 

@@ -1,0 +1,152 @@
+using UnityEngine;
+using Xunit;
+
+public class BoyTests : TestBase
+{
+	static Boy MakeBoy(Vector3 position)
+	{
+		GameObject go = new GameObject("Boy");
+		go.transform.position = position;
+		go.AddComponent<CapsuleCollider>();
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<NavMeshAgent>();
+		GameObject mesh = new GameObject("BodyMesh");
+		mesh.transform.parent = go.transform;
+		mesh.AddComponent<Animator>();
+		BoyMesh boyMesh = mesh.AddComponent<BoyMesh>();
+		GameObject hand = new GameObject("IKObj");
+		hand.transform.parent = go.transform;
+		hand.transform.localPosition = new Vector3(0.3f, 1f, 0.2f);
+		boyMesh.IKObj = hand.transform;
+		GameObject bear = new GameObject("Bear");
+		bear.transform.parent = go.transform;
+		GameObject attach = new GameObject("AttachObj");
+		attach.transform.parent = go.transform;
+		attach.transform.localPosition = new Vector3(-0.3f, 0.8f, 0.2f);
+		Bear b = bear.AddComponent<Bear>();
+		b.AttachObj = attach;
+		Boy boy = go.AddComponent<Boy>();
+		boy.BodyMesh = mesh;
+		boy.Bear = b;
+		return boy;
+	}
+
+	/// The boy and the player, who only marks a place unless live is set.
+	static Boy Scene(Vector3 player, bool live = false)
+	{
+		Load(() => { Rigs.Player(player); Rigs.Managers(); MakeBoy(Vector3.zero); });
+		Player.Instance.enabled = live;
+		return Boy.Instance;
+	}
+
+	static float Dist(Boy boy) { return Vector3.Distance(Player.Instance.transform.position, boy.transform.position); }
+
+	[Fact]
+	public void BoyFollowsPlayerWithBearAndHandIK()
+	{
+		Boy boy = Scene(new Vector3(0f, 0f, 10f), true);
+		Host.Frame();
+		Assert.Equal(Boy.State.Follow, boy.GetStateType());
+		Assert.True(boy.NavAgent.enabled);
+		Host.Run(1f);
+		Assert.Equal(boy.WalkTeddySpeedMax, boy.NavAgent.speed);
+		Assert.True(boy.transform.position.z > 0.5f);
+		Host.Run(20f);
+		Vector3 stop = boy.transform.position;
+		Assert.InRange(Dist(boy), 1.9f, 2f);
+		Host.Run(1f);
+		Assert.Equal(stop, boy.transform.position);
+		Assert.Null(boy.Bear.transform.parent);
+		Assert.Equal(boy.Bear.AttachObj.transform.position, boy.Bear.transform.position);
+		Assert.Equal(boy.BodyMesh.GetComponent<BoyMesh>().IKObj.position, boy.Animator.GetIKPosition(AvatarIKGoal.RightHand));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void FollowStandsWithin4WalksBeyondAndStopsWithin2OrAtPathEnd()
+	{
+		Boy boy = Scene(new Vector3(3f, 0f, 0f));
+		Host.Run(1f);
+		Assert.Equal(Vector3.zero, boy.transform.position);
+		Assert.Equal(Vector3.right, boy.Direction);
+		Player.Instance.transform.position = new Vector3(4.5f, 0f, 0f);
+		Host.Run(1f);
+		Assert.Equal((int)BoyAnim.Walk.Teddy, boy.Animator.GetInteger("WalkType"));
+		Host.Run(10f);
+		Assert.InRange(Dist(boy), 1.9f, 2f);
+		Vector3 stop = boy.transform.position;
+		Player.Instance.transform.position = stop + new Vector3(0f, 0f, 3.5f);
+		Host.Run(2f);
+		Assert.Equal(stop, boy.transform.position);
+		Assert.Equal(Vector3.forward, boy.Direction);
+		// Far above: he stands at his path's end, 3 units from the player.
+		Player.Instance.transform.position = stop + new Vector3(0f, 3f, 3f);
+		Host.Run(10f);
+		Assert.InRange(Dist(boy), 2.99f, 3.01f);
+		Assert.Equal(0, boy.Animator.GetInteger("WalkType"));
+		Assert.Equal((int)BoyAnim.Idle.Teddy, boy.Animator.GetInteger("IdleType"));
+	}
+
+	[Fact]
+	public void StayOnlyTurnsAndSleepPosesTheBodyMesh()
+	{
+		Boy boy = Scene(new Vector3(0f, 0f, 10f));
+		Host.Run(1f);
+		BoyState stay = boy.SetState(Boy.State.Stay);
+		Assert.Same(boy.GetState(Boy.State.Stay), stay);
+		Assert.Equal(Boy.State.Follow, boy.GetStateType());
+		Host.Frame();
+		Assert.Equal(Boy.State.Stay, boy.GetStateType());
+		Vector3 stay1 = boy.transform.position;
+		Player.Instance.transform.position = stay1 + new Vector3(-2f, 0f, 0f);
+		Host.Run(2f);
+		Assert.Equal(stay1, boy.transform.position);
+		Assert.Equal(Vector3.left, boy.Direction);
+		Player.Instance.transform.position = new Vector3(0f, 0f, 20f);
+		Host.Run(2f);
+		Assert.Equal(stay1, boy.transform.position);
+
+		boy.SetState(Boy.State.Sleep);
+		boy.transform.position = new Vector3(5f, 0f, 5f);
+		boy.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Host.Frame();
+		Assert.Equal(boy.transform.position, boy.BodyMesh.transform.position);
+		Assert.Equal(90f, boy.BodyMesh.transform.eulerAngles.y, 3);
+	}
+
+	[Fact]
+	public void HoldChangesTheAgentAndRestoresIt()
+	{
+		Boy boy = Scene(new Vector3(0f, 0f, 10f));
+		Host.Run(0.5f);
+		NavMeshAgent agent = boy.NavAgent;
+		boy.SetState(Boy.State.Hold);
+		Host.Run(1f);
+		Assert.Equal(Boy.State.Hold, boy.GetStateType());
+		Assert.Equal(new Vector3(10f, 100f, 360f), new Vector3(agent.speed, agent.acceleration, agent.angularSpeed));
+		boy.SetState(Boy.State.Stay);
+		Host.Frame();
+		Assert.Equal(new Vector3(0.6f, 8f, 120f), new Vector3(agent.speed, agent.acceleration, agent.angularSpeed));
+	}
+
+	[Fact]
+	public void BearTurnsTowardAttachRightAtMost360ASecondAndHides()
+	{
+		Boy boy = Scene(new Vector3(0f, 0f, 3f));
+		Bear bear = boy.Bear;
+		bear.CanAttach = false;
+		Quaternion target = Quaternion.LookRotation(bear.AttachObj.transform.right);
+		Quaternion start = bear.transform.rotation;
+		Host.Run(0.1f);
+		Assert.InRange(Quaternion.Angle(start, bear.transform.rotation), 28f, 36.1f);
+		Host.Run(1f);
+		Assert.Equal(0f, Quaternion.Angle(target, bear.transform.rotation), 2);
+		bear.CanAttach = true;
+		boy.EnableTeddy(false);
+		Vector3 left = bear.transform.position;
+		bear.AttachObj.transform.position += Vector3.forward;
+		Host.Run(0.5f);
+		Assert.False(bear.gameObject.activeSelf);
+		Assert.Equal(left, bear.transform.position);
+	}
+}
