@@ -48,6 +48,13 @@ namespace UnityEngine
 			for (int i = 0; i < frames; i++) Frame();
 		}
 
+		/// Makes a built object a prefab asset, out of the scene, for the scripts to Instantiate.
+		public static GameObject Prefab(GameObject go)
+		{
+			World.MakeAsset(go);
+			return go;
+		}
+
 		/// Calls OnDrawGizmos on every active behaviour, as the editor's scene view does.
 		public static void DrawGizmos() { World.DrawGizmos(); }
 	}

@@ -315,6 +315,16 @@ namespace UnityEngine
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 			}
+			if (from is Behaviour) ((Behaviour)to).enabled = ((Behaviour)from).enabled;
+		}
+
+		/// Takes an object out of the scene, as a prefab asset: it no longer runs, is found or
+		/// collides, and stays the source of Instantiate.
+		internal static void MakeAsset(GameObject go)
+		{
+			Objects.Remove(go);
+			foreach (Component c in go.mComponents) sComponents.Remove(c);
+			foreach (Transform child in go.transform.mChildren) MakeAsset(child.gameObject);
 		}
 
 		static object Remap(object value, Dictionary<Object, Object> map)
