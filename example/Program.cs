@@ -1,5 +1,11 @@
+using System;
+using System.Reflection;
 using UnityEngine;
 
+/// <summary>
+/// The host's part: builds one small level in code (as loading a scene would), plays a short input
+/// script and prints once a second what happens.
+/// </summary>
 public static class Program
 {
 	public static void Main()
@@ -10,13 +16,35 @@ public static class Program
 			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
 			Rigs.Player(Vector3.zero);
 			Rigs.Managers();
+			// The lever 4 ahead of the player, wired to a door on its right.
+			Switch_Mover lever = Rigs.Switch(new Vector3(0f, 0f, 4f));
+			Door_Animator door = Rigs.Door(new Vector3(3f, 0f, 6f), lever.gameObject);
+			lever.mover = new GameObject[] { door.gameObject };
+			Rigs.Boy(new Vector3(-2f, 0f, -1f));
 		});
 		Application.LoadLevel(0);
-		for (int second = 1; second <= 3; second++)
+
+		FieldInfo health = typeof(Player).GetField("mHealth", BindingFlags.Instance | BindingFlags.NonPublic);
+		int frames = (int)Math.Round(8f / Host.FrameTime);
+		for (int frame = 1; frame <= frames; frame++)
 		{
-			Host.Run(1f);
+			float t = frame * Host.FrameTime;
+			// Walk ahead 0.6 s (about 3 m with easing in and out), look down about 28 degrees at the
+			// lever, then press Action.
+			Input.SetAxis("Move Y", t > 0.5f && t <= 1.1f ? 1f : 0f);
+			Input.SetAxis("Mouse Y", t > 2f && t <= 2.56f ? 0.5f : 0f);
+			if (frame == (int)Math.Round(3f / Host.FrameTime)) Input.PressKey(KeyCode.Space);
+			Host.Frame();
+			if (frame % (int)Math.Round(1f / Host.FrameTime) != 0) continue;
+
 			Player p = Player.Instance;
-			Debug.Log("t=" + second + " player " + p.GetStateType() + " at " + p.transform.position);
+			Switch_Mover sw = UnityEngine.Object.FindObjectOfType<Switch_Mover>();
+			Door_Animator door = UnityEngine.Object.FindObjectOfType<Door_Animator>();
+			Debug.Log("t=" + Math.Round(t) + " player " + p.GetStateType() + " at " + p.transform.position
+				+ " health " + health.GetValue(p) + ", lever " + (sw.up ? "up" : "down")
+				+ (sw.switching ? " (moving)" : "") + ", door " + (door.shut ? "shut" : "open")
+				+ ", boy at " + Boy.Instance.transform.position);
 		}
+		Debug.Log(Host.Errors.Count + " errors");
 	}
 }
