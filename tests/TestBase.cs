@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,9 +12,30 @@ using Xunit;
 /// </summary>
 public abstract class TestBase : IDisposable
 {
+	static Dictionary<FieldInfo, object> sStatics;
+
+	/// The game's static fields as a new process has them: kept from the first test, put back
+	/// before each one.
+	static void RestoreStatics()
+	{
+		bool first = sStatics == null;
+		if (first) sStatics = new Dictionary<FieldInfo, object>();
+		foreach (Type t in typeof(Player).Assembly.GetTypes())
+		{
+			if (t.IsGenericTypeDefinition) continue;
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsLiteral || f.IsInitOnly) continue;
+				if (first) sStatics[f] = f.GetValue(null);
+				else f.SetValue(null, sStatics[f]);
+			}
+		}
+	}
+
 	protected TestBase()
 	{
 		Host.Reset();
+		RestoreStatics();
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
 		LevelManager.Data.HasCheckpoint = false;
 		LevelManager.Data.IsDaylight = true;
