@@ -3,38 +3,16 @@ using Xunit;
 
 public class BoyTests : TestBase
 {
-	static Boy MakeBoy(Vector3 position)
-	{
-		GameObject go = new GameObject("Boy");
-		go.transform.position = position;
-		go.AddComponent<CapsuleCollider>();
-		go.AddComponent<Rigidbody>();
-		go.AddComponent<NavMeshAgent>();
-		GameObject mesh = new GameObject("BodyMesh");
-		mesh.transform.parent = go.transform;
-		mesh.AddComponent<Animator>();
-		BoyMesh boyMesh = mesh.AddComponent<BoyMesh>();
-		GameObject hand = new GameObject("IKObj");
-		hand.transform.parent = go.transform;
-		hand.transform.localPosition = new Vector3(0.3f, 1f, 0.2f);
-		boyMesh.IKObj = hand.transform;
-		GameObject bear = new GameObject("Bear");
-		bear.transform.parent = go.transform;
-		GameObject attach = new GameObject("AttachObj");
-		attach.transform.parent = go.transform;
-		attach.transform.localPosition = new Vector3(-0.3f, 0.8f, 0.2f);
-		Bear b = bear.AddComponent<Bear>();
-		b.AttachObj = attach;
-		Boy boy = go.AddComponent<Boy>();
-		boy.BodyMesh = mesh;
-		boy.Bear = b;
-		return boy;
-	}
-
 	/// The boy and the player, who only marks a place unless live is set.
 	static Boy Scene(Vector3 player, bool live = false)
 	{
-		Load(() => { Rigs.Player(player); Rigs.Managers(); MakeBoy(Vector3.zero); });
+		Load(() =>
+		{
+			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f), "Solid");
+			Rigs.Player(player);
+			Rigs.Managers();
+			Rigs.Boy(Vector3.zero);
+		});
 		Player.Instance.enabled = live;
 		return Boy.Instance;
 	}
