@@ -68,19 +68,61 @@ namespace UnityEngine
 			}
 		}
 		/// The world-space box around the collider.
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public Bounds bounds
+		{
+			get
+			{
+				Shape shape;
+				return GetShape(out shape) ? shape.bounds : new Bounds(transform.position, Vector3.zero);
+			}
+		}
+
+		/// The collider's world shape, by its transform's pose and lossy scale.
+		internal virtual bool GetShape(out Shape shape)
+		{
+			shape = new Shape();
+			return false;
+		}
+
+		internal Shape Capsule(Vector3 center, float radius, float height, int direction)
+		{
+			Vector3 scale = transform.lossyScale;
+			Vector3 axis = direction == 0 ? Vector3.right : direction == 2 ? Vector3.forward : Vector3.up;
+			float along = Math.Abs(scale[direction]);
+			float across = Math.Max(Math.Abs(scale[(direction + 1) % 3]), Math.Abs(scale[(direction + 2) % 3]));
+			float r = radius * across;
+			float h = Math.Max(0f, height * 0.5f * along - r);
+			Vector3 c = transform.TransformPoint(center);
+			Vector3 a = transform.rotation * axis * h;
+			return Shape.Segment(c - a, c + a, r);
+		}
 	}
 
 	public class BoxCollider : Collider
 	{
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
+
+		internal override bool GetShape(out Shape shape)
+		{
+			shape = Shape.Box(transform.TransformPoint(center), transform.rotation, Vector3.Scale(size * 0.5f, transform.lossyScale));
+			return true;
+		}
 	}
 
 	public class SphereCollider : Collider
 	{
 		public Vector3 center;
 		public float radius = 0.5f;
+
+		internal override bool GetShape(out Shape shape)
+		{
+			Vector3 s = transform.lossyScale;
+			float scale = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+			Vector3 c = transform.TransformPoint(center);
+			shape = Shape.Segment(c, c, radius * scale);
+			return true;
+		}
 	}
 
 	public class CapsuleCollider : Collider
@@ -90,13 +132,30 @@ namespace UnityEngine
 		public float height = 2f;
 		/// The axis of the capsule: 0 x, 1 y, 2 z.
 		public int direction = 1;
+
+		internal override bool GetShape(out Shape shape)
+		{
+			shape = Capsule(center, radius, height, direction);
+			return true;
+		}
 	}
 
+	/// Collides as the box of its mesh's bounds.
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
+
+		internal override bool GetShape(out Shape shape)
+		{
+			shape = new Shape();
+			if (sharedMesh == null) return false;
+			Bounds b = sharedMesh.bounds;
+			shape = Shape.Box(transform.TransformPoint(b.center), transform.rotation, Vector3.Scale(b.extents, transform.lossyScale));
+			return true;
+		}
 	}
 
+	/// An upright capsule moved only by Move, which slides it along the solids it meets.
 	public class CharacterController : Collider
 	{
 		public Vector3 center;
@@ -106,10 +165,15 @@ namespace UnityEngine
 		public bool isGrounded;
 		public Vector3 velocity;
 
+		internal override bool GetShape(out Shape shape)
+		{
+			shape = Capsule(center, radius, height, 1);
+			return true;
+		}
+
 		public CollisionFlags Move(Vector3 motion)
 		{
-			transform.position += motion;
-			return CollisionFlags.None;
+			return Physics.MoveController(this, motion);
 		}
 	}
 
@@ -124,23 +188,109 @@ namespace UnityEngine
 		public bool isKinematic;
 		public RigidbodyConstraints constraints;
 
+		[NonSerialized] Vector3 mAcceleration, mVelocityChange;
+		[NonSerialized] Vector3? mMovePosition;
+		[NonSerialized] Quaternion? mMoveRotation;
+		[NonSerialized] bool mSleeping, mPushed;
+		[NonSerialized] int mStillSteps;
+		[NonSerialized] Vector3 mRestPosition;
+
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode) { }
-		public void MovePosition(Vector3 position) { }
-		public void MoveRotation(Quaternion rotation) { }
-		public bool IsSleeping() { return false; }
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			if (mode == ForceMode.Force) mAcceleration += force / mass;
+			else if (mode == ForceMode.Acceleration) mAcceleration += force;
+			else if (mode == ForceMode.Impulse) mVelocityChange += force / mass;
+			else mVelocityChange += force;
+			if (force != Vector3.zero) mPushed = true;
+		}
+		/// Moves the body there in the next physics step; a kinematic body then has the velocity
+		/// of that step.
+		public void MovePosition(Vector3 position) { mMovePosition = position; }
+		public void MoveRotation(Quaternion rotation) { mMoveRotation = rotation; }
+		public bool IsSleeping() { return mSleeping; }
+		internal void WakeUp() { mSleeping = false; mStillSteps = 0; }
+		internal bool Dynamic { get { return !isKinematic; } }
+
+		/// Sweeps the body's colliders along the direction; the nearest solid they would touch.
 		public bool SweepTest(Vector3 direction, out RaycastHit hitInfo, float maxDistance)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return Physics.Sweep(this, direction.normalized, maxDistance, out hitInfo);
 		}
-		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity; }
+
+		public Vector3 GetPointVelocity(Vector3 worldPoint)
+		{
+			return velocity + Vector3.Cross(angularVelocity, worldPoint - transform.position);
+		}
+
+		/// Frozen position axes keep their value.
+		internal Vector3 Free(Vector3 v)
+		{
+			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+			return v;
+		}
+
+		/// Moves, forces and integration of one step.
+		internal void Step(float dt)
+		{
+			if (mMovePosition.HasValue || mMoveRotation.HasValue || mPushed) WakeUp();
+			if (isKinematic)
+			{
+				velocity = angularVelocity = Vector3.zero;
+				if (mMovePosition.HasValue)
+				{
+					velocity = (mMovePosition.Value - transform.position) / dt;
+					transform.position = mMovePosition.Value;
+				}
+				if (mMoveRotation.HasValue)
+				{
+					Quaternion delta = mMoveRotation.Value * Quaternion.Inverse(transform.rotation);
+					if (delta.w < 0f) delta = new Quaternion(-delta.x, -delta.y, -delta.z, -delta.w);
+					float angle = 2f * (float)Math.Acos(Mathf.Clamp(delta.w, -1f, 1f));
+					angularVelocity = new Vector3(delta.x, delta.y, delta.z).normalized * (angle / dt);
+					transform.rotation = mMoveRotation.Value;
+				}
+			}
+			else
+			{
+				if (mSleeping && (velocity.sqrMagnitude > 0.01f || transform.position != mRestPosition)) WakeUp();
+				if (!mSleeping)
+				{
+					if (useGravity) velocity += Physics.gravity * dt;
+					velocity += mAcceleration * dt + mVelocityChange;
+					if (drag > 0f) velocity *= Mathf.Clamp01(1f - drag * dt);
+					velocity = Free(velocity);
+					if (mMovePosition.HasValue) transform.position = mMovePosition.Value;
+					else transform.position += velocity * dt;
+					if (mMoveRotation.HasValue) transform.rotation = mMoveRotation.Value;
+				}
+				mStillSteps = mPushed || mMovePosition.HasValue ? -1 : mStillSteps;
+			}
+			mAcceleration = mVelocityChange = Vector3.zero;
+			mMovePosition = null;
+			mMoveRotation = null;
+			mPushed = false;
+		}
+
+		/// After the contacts: a body that stays still for a while falls asleep.
+		internal void Settle()
+		{
+			if (isKinematic || mSleeping) return;
+			mStillSteps = velocity.sqrMagnitude < 0.01f ? mStillSteps + 1 : 0;
+			if (mStillSteps < 10) return;
+			mSleeping = true;
+			velocity = Vector3.zero;
+			mRestPosition = transform.position;
+		}
 	}
 
-	/// Keeps its values only: the joint is held, not simulated.
+	/// Keeps its values only: the joint is held, not simulated (it neither binds its bodies nor
+	/// breaks).
 	public class FixedJoint : Component
 	{
 		public Rigidbody connectedBody;
@@ -153,14 +303,57 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		/// Solids this close count as touching, so a resting contact stays one contact.
+		const float Skin = 0.01f;
+
+		static readonly bool[,] sIgnoredLayers = new bool[32, 32];
+		static readonly HashSet<long> sIgnoredPairs = new HashSet<long>();
+		static Dictionary<long, Collider[]> sContacts = new Dictionary<long, Collider[]>();
+		static Dictionary<long, Collider[]> sTriggers = new Dictionary<long, Collider[]>();
 
 		internal static void Reset()
 		{
 			gravity = new Vector3(0f, -9.81f, 0f);
+			Array.Clear(sIgnoredLayers, 0, sIgnoredLayers.Length);
+			sIgnoredPairs.Clear();
+			sContacts.Clear();
+			sTriggers.Clear();
 		}
 
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+		static long Key(Collider a, Collider b)
+		{
+			long x = a.GetInstanceID(), y = b.GetInstanceID();
+			return x < y ? (x << 32) | (uint)y : (y << 32) | (uint)x;
+		}
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+		{
+			sIgnoredLayers[layer1 & 31, layer2 & 31] = sIgnoredLayers[layer2 & 31, layer1 & 31] = ignore;
+		}
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+		{
+			if (ignore) sIgnoredPairs.Add(Key(collider1, collider2));
+			else sIgnoredPairs.Remove(Key(collider1, collider2));
+		}
+		/// Whether two solids pass through each other (ignored layers or pair).
+		static bool Ignored(Collider a, Collider b)
+		{
+			return sIgnoredLayers[a.gameObject.layer & 31, b.gameObject.layer & 31] || sIgnoredPairs.Contains(Key(a, b));
+		}
+
+		/// Enabled colliders on active objects, with their shapes.
+		static List<KeyValuePair<Collider, Shape>> Colliders(bool triggers)
+		{
+			List<KeyValuePair<Collider, Shape>> list = new List<KeyValuePair<Collider, Shape>>();
+			foreach (Collider c in World.All<Collider>())
+			{
+				Shape shape;
+				if (c.enabled && (triggers || !c.isTrigger) && c.GetShape(out shape)) list.Add(new KeyValuePair<Collider, Shape>(c, shape));
+			}
+			return list;
+		}
+
+		// ---------- queries ----------
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
 		{
@@ -181,8 +374,7 @@ namespace UnityEngine
 		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return Cast(origin, 0f, direction, out hitInfo, maxDistance, layerMask);
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
@@ -190,11 +382,236 @@ namespace UnityEngine
 		}
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
+			return Cast(origin, Math.Max(radius, 0f), direction, out hitInfo, maxDistance, layerMask);
+		}
+
+		/// The nearest solid (not trigger) in the mask that the ray or sphere meets; colliders it
+		/// starts inside are not hit.
+		static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
 			hitInfo = new RaycastHit();
+			hitInfo.distance = float.PositiveInfinity;
+			Vector3 d = direction.normalized;
+			if (d == Vector3.zero) return false;
+			foreach (KeyValuePair<Collider, Shape> pair in Colliders(false))
+			{
+				RaycastHit hit;
+				if ((layerMask & (1 << (pair.Key.gameObject.layer & 31))) == 0) continue;
+				if (!pair.Value.Cast(origin, d, Math.Min(maxDistance, hitInfo.distance), radius, out hit)) continue;
+				if (hit.distance >= hitInfo.distance) continue;
+				hit.collider = pair.Key;
+				hitInfo = hit;
+			}
+			return hitInfo.collider != null;
+		}
+
+		/// The first solid the body's colliders would touch moving along the direction.
+		internal static bool Sweep(Rigidbody body, Vector3 direction, float maxDistance, out RaycastHit hitInfo)
+		{
+			hitInfo = new RaycastHit();
+			List<KeyValuePair<Collider, Shape>> all = Colliders(false);
+			List<KeyValuePair<Collider, Shape>> own = all.FindAll(p => p.Key.attachedRigidbody == body);
+			all.RemoveAll(p => p.Key.attachedRigidbody == body);
+			int steps = Math.Max(1, (int)Math.Ceiling(maxDistance / 0.02f));
+			for (int i = 1; i <= steps; i++)
+			{
+				Vector3 offset = direction * (maxDistance * i / steps);
+				foreach (KeyValuePair<Collider, Shape> mine in own)
+				{
+					Shape moved = mine.Value;
+					moved.center += offset;
+					moved.a += offset;
+					moved.b += offset;
+					foreach (KeyValuePair<Collider, Shape> other in all)
+					{
+						Vector3 n;
+						if (Ignored(mine.Key, other.Key) || moved.Overlap(other.Value, out n) <= 0f) continue;
+						hitInfo.collider = other.Key;
+						hitInfo.normal = n;
+						hitInfo.distance = maxDistance * (i - 1) / steps;
+						hitInfo.point = other.Value.ClosestPoint(moved.isBox ? moved.center : moved.a);
+						return true;
+					}
+				}
+			}
 			return false;
 		}
 
-		/// One physics step, after the FixedUpdate of that step.
-		internal static void Simulate(float dt) { }
+		// ---------- the step ----------
+
+		/// One physics step, after the FixedUpdate of that step: moves and forces, contacts with
+		/// OnCollisionEnter, then trigger messages.
+		internal static void Simulate(float dt)
+		{
+			foreach (Rigidbody body in World.All<Rigidbody>()) body.Step(dt);
+			Contacts();
+			foreach (Rigidbody body in World.All<Rigidbody>()) body.Settle();
+			Triggers();
+		}
+
+		/// Pushes moving bodies out of the solids they overlap, along the least overlap; the
+		/// lighter body yields more, and each loses its velocity into the other.
+		static void Contacts()
+		{
+			List<KeyValuePair<Collider, Shape>> all = Colliders(false);
+			int count = all.Count;
+			Rigidbody[] bodies = new Rigidbody[count];
+			Vector3[] before = new Vector3[count];
+			for (int i = 0; i < count; i++)
+			{
+				bodies[i] = all[i].Key.attachedRigidbody;
+				if (bodies[i]) before[i] = bodies[i].velocity;
+			}
+			Dictionary<long, Collider[]> touching = new Dictionary<long, Collider[]>();
+			List<Collision[]> entered = new List<Collision[]>();
+			for (int pass = 0; pass < 4; pass++)
+			{
+				for (int i = 0; i < count; i++)
+				{
+					for (int j = i + 1; j < count; j++)
+					{
+						Rigidbody bi = bodies[i], bj = bodies[j];
+						bool di = bi && bi.Dynamic, dj = bj && bj.Dynamic;
+						if ((!di && !dj) || (bi && bi == bj)) continue;
+						Collider ci = all[i].Key, cj = all[j].Key;
+						if (Ignored(ci, cj)) continue;
+						Shape si, sj;
+						ci.GetShape(out si);
+						cj.GetShape(out sj);
+						Bounds bi2 = si.bounds, bj2 = sj.bounds;
+						if (Math.Abs(bi2.center.x - bj2.center.x) > bi2.extents.x + bj2.extents.x + Skin
+							|| Math.Abs(bi2.center.y - bj2.center.y) > bi2.extents.y + bj2.extents.y + Skin
+							|| Math.Abs(bi2.center.z - bj2.center.z) > bi2.extents.z + bj2.extents.z + Skin) continue;
+						Vector3 n;
+						float depth = si.Overlap(sj, out n);
+						if (pass == 0 && depth > -Skin)
+						{
+							long key = Key(ci, cj);
+							touching[key] = new Collider[] { ci, cj };
+							if (!sContacts.ContainsKey(key))
+							{
+								Vector3 relative = (bi ? before[i] : Vector3.zero) - (bj ? before[j] : Vector3.zero);
+								entered.Add(new Collision[]
+								{
+									new Collision { collider = cj, rigidbody = bj, relativeVelocity = relative },
+									new Collision { collider = ci, rigidbody = bi, relativeVelocity = -relative },
+								});
+							}
+						}
+						if (depth <= 0f) continue;
+						float wi = di ? 1f / bi.mass : 0f, wj = dj ? 1f / bj.mass : 0f;
+						Push(bi, n * (depth * wi / (wi + wj)));
+						Push(bj, -n * (depth * wj / (wi + wj)));
+						Vector3 vi = bi ? bi.velocity : Vector3.zero, vj = bj ? bj.velocity : Vector3.zero;
+						float into = Vector3.Dot(vi - vj, n);
+						if (into >= 0f) continue;
+						if (di) bi.velocity = bi.Free(bi.velocity - n * (into * wi / (wi + wj)));
+						if (dj) bj.velocity = bj.Free(bj.velocity + n * (into * wj / (wi + wj)));
+					}
+				}
+			}
+			sContacts = touching;
+			foreach (Collision[] pair in entered)
+			{
+				Send(pair[1].collider, "OnCollisionEnter", pair[0]);
+				Send(pair[0].collider, "OnCollisionEnter", pair[1]);
+			}
+		}
+
+		static void Push(Rigidbody body, Vector3 offset)
+		{
+			if (!body || !body.Dynamic) return;
+			offset = body.Free(offset);
+			if (offset.sqrMagnitude < 1e-12f) return;
+			body.transform.position += offset;
+			if (offset.sqrMagnitude > 1e-8f) body.WakeUp();
+		}
+
+		/// Sends an engine message to the collider's object and, when another, its body's.
+		static void Send(Collider to, string message, object arg)
+		{
+			if (!to) return;
+			World.Message(to.gameObject, message, arg, true);
+			Rigidbody body = to.attachedRigidbody;
+			if (body && body.gameObject != to.gameObject) World.Message(body.gameObject, message, arg, true);
+		}
+
+		/// Triggers overlapping a body's collider (rigidbody or character controller): Enter on a
+		/// new overlap, Stay while it lasts, Exit once they part or one is disabled or gone.
+		static void Triggers()
+		{
+			List<KeyValuePair<Collider, Shape>> all = Colliders(true);
+			Dictionary<long, Collider[]> now = new Dictionary<long, Collider[]>();
+			foreach (KeyValuePair<Collider, Shape> t in all)
+			{
+				if (!t.Key.isTrigger) continue;
+				Rigidbody tb = t.Key.attachedRigidbody;
+				foreach (KeyValuePair<Collider, Shape> c in all)
+				{
+					Collider other = c.Key;
+					if (other == t.Key || other.gameObject == t.Key.gameObject) continue;
+					if (other.isTrigger && other.GetInstanceID() < t.Key.GetInstanceID()) continue;
+					Rigidbody cb = other.attachedRigidbody;
+					if (!tb && !cb && !(other is CharacterController)) continue;
+					if (tb && tb == cb) continue;
+					Vector3 n;
+					if (t.Value.Overlap(c.Value, out n) > 0f) now[Key(t.Key, other)] = new Collider[] { t.Key, other };
+				}
+			}
+			Dictionary<long, Collider[]> before = sTriggers;
+			sTriggers = now;
+			foreach (KeyValuePair<long, Collider[]> pair in now)
+			{
+				string message = before.ContainsKey(pair.Key) ? "OnTriggerStay" : "OnTriggerEnter";
+				Send(pair.Value[0], message, pair.Value[1]);
+				Send(pair.Value[1], message, pair.Value[0]);
+			}
+			foreach (KeyValuePair<long, Collider[]> pair in before)
+			{
+				if (now.ContainsKey(pair.Key)) continue;
+				Send(pair.Value[0], "OnTriggerExit", pair.Value[1]);
+				Send(pair.Value[1], "OnTriggerExit", pair.Value[0]);
+			}
+		}
+
+		/// Moves a character controller, sliding it along the solids it meets.
+		internal static CollisionFlags MoveController(CharacterController controller, Vector3 motion)
+		{
+			Transform tf = controller.transform;
+			Vector3 start = tf.position;
+			CollisionFlags flags = CollisionFlags.None;
+			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
+			List<KeyValuePair<Collider, Shape>> all = Colliders(false);
+			all.RemoveAll(p => p.Key.gameObject == controller.gameObject || Ignored(p.Key, controller));
+			int steps = Mathf.Clamp((int)Math.Ceiling(motion.magnitude / Math.Max(controller.radius * 0.5f, 0.01f)), 1, 50);
+			for (int s = 0; s < steps; s++)
+			{
+				tf.position += motion / steps;
+				for (int pass = 0; pass < 3; pass++)
+				{
+					foreach (KeyValuePair<Collider, Shape> other in all)
+					{
+						Shape mine, theirs;
+						controller.GetShape(out mine);
+						other.Key.GetShape(out theirs);
+						Vector3 n;
+						float depth = mine.Overlap(theirs, out n);
+						if (depth <= 0f) continue;
+						tf.position += n * depth;
+						flags |= n.y > 0.7f ? CollisionFlags.Below : n.y < -0.7f ? CollisionFlags.Above : CollisionFlags.Sides;
+						if (hits.Exists(h => h.collider == other.Key)) continue;
+						hits.Add(new ControllerColliderHit
+						{
+							controller = controller, collider = other.Key, normal = n, moveDirection = motion.normalized,
+							point = theirs.ClosestPoint(tf.position + controller.center),
+						});
+					}
+				}
+			}
+			controller.isGrounded = (flags & CollisionFlags.Below) != 0;
+			if (Time.deltaTime > 0f) controller.velocity = (tf.position - start) / Time.deltaTime;
+			foreach (ControllerColliderHit hit in hits) World.Message(controller.gameObject, "OnControllerColliderHit", hit, true);
+			return flags;
+		}
 	}
 }
