@@ -402,7 +402,9 @@ namespace UnityEngine
 				hit.collider = pair.Key;
 				hitInfo = hit;
 			}
-			return hitInfo.collider != null;
+			if (hitInfo.collider != null) return true;
+			hitInfo = new RaycastHit();
+			return false;
 		}
 
 		/// The first solid the body's colliders would touch moving along the direction.
@@ -486,6 +488,9 @@ namespace UnityEngine
 						float depth = si.Overlap(sj, out n);
 						if (pass == 0 && depth > -Skin)
 						{
+							// A body resting on something that moves wakes up.
+							if (di && bi.IsSleeping() && bj && bj.velocity != Vector3.zero) bi.WakeUp();
+							if (dj && bj.IsSleeping() && bi && bi.velocity != Vector3.zero) bj.WakeUp();
 							long key = Key(ci, cj);
 							touching[key] = new Collider[] { ci, cj };
 							if (!sContacts.ContainsKey(key))
@@ -524,7 +529,7 @@ namespace UnityEngine
 			offset = body.Free(offset);
 			if (offset.sqrMagnitude < 1e-12f) return;
 			body.transform.position += offset;
-			if (offset.sqrMagnitude > 1e-8f) body.WakeUp();
+			if (body.IsSleeping() && offset.sqrMagnitude > 1e-8f) body.WakeUp();
 		}
 
 		/// Sends an engine message to the collider's object and, when another, its body's.
