@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine's physics: colliders, rigidbodies, queries, contacts and
-// triggers. Written from what the game's scripts call; not the engine's code.
+// triggers. Written from what the game's scripts call; not the engine's code. Kept plain: no
+// friction, no bounce, no rotation dynamics (a body turns only by MoveRotation or its transform),
+// contacts resolved by moving bodies apart along the least overlap; IgnoreCollision and
+// IgnoreLayerCollision concern solid contacts, not triggers or queries.
 using System;
 using System.Collections.Generic;
 
