@@ -72,14 +72,16 @@ public static class Rigs
 		return player;
 	}
 
-	/// The level's managers: LevelManager, LevelUI and Fade_VFX.
+	/// The level's managers: LevelManager (kept across loads), and the UI with LevelUI and
+	/// Fade_VFX (built anew with each load).
 	public static LevelManager Managers()
 	{
 		GameObject go = new GameObject("LevelManager");
 		LevelManager manager = go.AddComponent<LevelManager>();
 		manager.DeathSFX = new AudioClip("Death", 1f);
-		go.AddComponent<LevelUI>();
-		go.AddComponent<Fade_VFX>().fillTexture = new Texture2D(1, 1);
+		GameObject ui = new GameObject("UI");
+		ui.AddComponent<LevelUI>();
+		ui.AddComponent<Fade_VFX>().fillTexture = new Texture2D(1, 1);
 		return manager;
 	}
 
