@@ -7,16 +7,6 @@ using Xunit;
 /// CameraPlayer.
 public class PlayerMoveTests : TestBase
 {
-	public PlayerMoveTests()
-	{
-		// The motion states keep speed, jump and hang time in statics that outlive a level: start at rest.
-		foreach (FieldInfo f in typeof(PlayerStateMotion).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-		{
-			if (f.FieldType.IsValueType) f.SetValue(null, Activator.CreateInstance(f.FieldType));
-		}
-		PlayerState.mAnimRunLand = 0f;
-	}
-
 	static Player Start(Vector3 at, Action geometry)
 	{
 		Load(() => { geometry(); Rigs.Player(at); Rigs.Managers(); });
