@@ -108,21 +108,29 @@ public class BoyTests : TestBase
 	}
 
 	[Fact]
-	public void BearTurnsTowardAttachRightAtMost360ASecondAndHides()
+	public void BearCopiesAttachPoseTurnsAtMost360ASecondAndHides()
 	{
 		Boy boy = Scene(new Vector3(0f, 0f, 3f));
 		Bear bear = boy.Bear;
+		Transform attach = bear.AttachObj.transform;
+		Host.Frame();
+		attach.position += new Vector3(1f, 0f, 0f);
+		attach.rotation = Quaternion.Euler(0f, 30f, 0f);
+		Host.Run(0.1f);
+		Assert.Equal(attach.position, bear.transform.position);
+		Assert.Equal(attach.position, boy.Animator.GetIKPosition(AvatarIKGoal.RightHand));
+		Assert.Equal(0f, Quaternion.Angle(attach.rotation, bear.transform.rotation), 2);
+
 		bear.CanAttach = false;
-		Quaternion target = Quaternion.LookRotation(bear.AttachObj.transform.right);
 		Quaternion start = bear.transform.rotation;
 		Host.Run(0.1f);
 		Assert.InRange(Quaternion.Angle(start, bear.transform.rotation), 28f, 36.1f);
 		Host.Run(1f);
-		Assert.Equal(0f, Quaternion.Angle(target, bear.transform.rotation), 2);
+		Assert.Equal(0f, Quaternion.Angle(Quaternion.LookRotation(attach.right), bear.transform.rotation), 2);
 		bear.CanAttach = true;
 		boy.EnableTeddy(false);
 		Vector3 left = bear.transform.position;
-		bear.AttachObj.transform.position += Vector3.forward;
+		attach.position += Vector3.forward;
 		Host.Run(0.5f);
 		Assert.False(bear.gameObject.activeSelf);
 		Assert.Equal(left, bear.transform.position);
