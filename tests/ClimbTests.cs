@@ -1,0 +1,230 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// Jobs 3 and 4: ladders and ledges, and the rules they rest on.
+public class ClimbTests : TestBase
+{
+	static Player P { get { return Player.Instance; } }
+
+	/// Ground, a 5-step ladder at z 1.5 facing +z with its trigger, an upper floor (top 4.5)
+	/// behind the ladder's top.
+	static LadderObject BuildLadder()
+	{
+		Rigs.Managers();
+		Rigs.Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(20f, 1f, 20f));
+		Rigs.Box("Upper", new Vector3(0f, 4f, 5f), new Vector3(6f, 1f, 6f));
+		GameObject go = new GameObject("Ladder");
+		go.transform.position = new Vector3(0f, 0f, 1.5f);
+		LadderObject ladder = go.AddComponent<LadderObject>();
+		GameObject trig = new GameObject("LadderTrigger");
+		trig.transform.parent = go.transform;
+		trig.transform.localPosition = new Vector3(0f, 1f, -0.5f);
+		BoxCollider box = trig.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(1.2f, 2f, 1.2f);
+		trig.AddComponent<LadderTrigger>();
+		Rigs.Player(new Vector3(0f, 0f, -1f));
+		return ladder;
+	}
+
+	/// Ground and a 2.5 high wall (face at z 2) with a box ledge; the player walks at it from z 0.
+	static LedgeObjectBox BuildLedge(float height = 2.5f)
+	{
+		Rigs.Managers();
+		Rigs.Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(20f, 1f, 20f));
+		LedgeObjectBox ledge = Rigs.Box("Wall", new Vector3(0f, height * 0.5f, 3f), new Vector3(4f, height, 2f)).AddComponent<LedgeObjectBox>();
+		Rigs.Player(Vector3.zero);
+		return ledge;
+	}
+
+	static void Push(string axis, float value)
+	{
+		Input.SetAxis(axis, value);
+		Host.Frame();
+		Input.SetAxis(axis, 0f);
+	}
+
+	static bool RunUntil(Func<bool> done, float seconds)
+	{
+		for (int i = 0; i < seconds / Host.FrameTime; i++)
+		{
+			if (done()) return true;
+			Host.Frame();
+		}
+		return done();
+	}
+
+	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f)
+	{
+		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + " got " + actual);
+	}
+
+	[Fact]
+	public void LadderEnterClimbAndLeaveAtTheTop()
+	{
+		Load(() => BuildLadder());
+		Input.SetAxis("Move Y", 1f);
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.LadderClimb, 2f));
+		Input.SetAxis("Move Y", 0f);
+		Host.Run(0.5f);
+		Near(new Vector3(0f, 0f, 1.5f), P.transform.position);
+
+		Push("Move Y", 1f);
+		Host.Run(1.5f);
+		Near(new Vector3(0f, 1f, 1.5f), P.transform.position);
+		Push("Move Y", -1f);
+		Host.Run(1.5f);
+		Near(new Vector3(0f, 0f, 1.5f), P.transform.position);
+
+		Input.SetAxis("Move Y", 1f);
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.Stand, 8f));
+		Input.SetAxis("Move Y", 0f);
+		Host.Run(1f);
+		Assert.Equal(Player.State.Stand, P.GetStateType());
+		Assert.True(P.IsGrounded());
+		Near(new Vector3(0f, 4.5f, 2.5f), P.transform.position, 0.3f);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void LadderActionLetsGoAndCollisionsComeBack()
+	{
+		Load(() => BuildLadder());
+		Input.SetAxis("Move Y", 1f);
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.LadderClimb, 2f));
+		Host.Run(1.5f);
+		Input.SetAxis("Move Y", 0f);
+		Host.Run(1.5f);
+		Assert.True(P.transform.position.y > 0.9f);
+
+		Input.PressKey(KeyCode.Space);
+		Host.Run(1.5f);
+		Assert.Equal(Player.State.Stand, P.GetStateType());
+		Assert.InRange(P.transform.position.y, -0.05f, 0.05f);
+	}
+
+	[Fact]
+	public void LadderNearestStepAndExits()
+	{
+		LadderObject ladder = null;
+		Load(() => ladder = BuildLadder());
+		Host.Frame();
+		int index;
+		ladder.GetNearestStepPos(new Vector3(0f, 2.4f, 0f), out index);
+		Assert.Equal(2, index);
+		ladder.GetNearestStepPos(new Vector3(0f, 2.5f, 1.5f), out index);
+		Assert.Equal(2, index);
+		Assert.True(ladder.IsOnLastStep(new Vector3(0f, 40f, 0f)));
+
+		Assert.Equal(0, ladder.GetDirectionToStepIndex(new Vector3(0.5f, 0f, 1f)));
+		Assert.Equal(1, ladder.GetDirectionToStepIndex(new Vector3(1f, 0f, 0.9f)));
+		Assert.Equal(2, ladder.GetDirectionToStepIndex(Vector3.back));
+		Assert.Equal(3, ladder.GetDirectionToStepIndex(new Vector3(-1f, 0f, 0.9f)));
+
+		Vector3 exit;
+		Assert.True(ladder.GetExitPos(new Vector3(0f, 4f, 1.5f), Vector3.forward, out exit));
+		Near(new Vector3(0f, 4.5f, 2.5f), exit);
+		Assert.True(ladder.GetExitPos(new Vector3(0f, 0f, 1.5f), Vector3.right, out exit));
+		Near(new Vector3(1f, 0f, 1.5f), exit);
+		Assert.False(ladder.GetExitPos(new Vector3(0f, 4f, 1.5f), Vector3.right, out exit));
+		Assert.False(ladder.GetExitPos(new Vector3(0f, 0f, 1.5f), Vector3.forward, out exit));
+	}
+
+	[Fact]
+	public void LedgeGrabShimmyAndClimbUp()
+	{
+		Load(() => BuildLedge());
+		Input.SetAxis("Move Y", 1f);
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.LedgeClimb, 3f));
+		Input.SetAxis("Move Y", 0f);
+		Host.Run(0.3f);
+		Near(new Vector3(0f, 0.34f, 2f), P.transform.position);
+
+		Push("Move X", 1f);
+		Host.Run(2.5f);
+		Near(new Vector3(0.6f, 0.34f, 2f), P.transform.position);
+
+		Input.SetAxis("Move Y", 1f);
+		Host.Frame();
+		Input.SetAxis("Move Y", 0f);
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.Stand, 3f));
+		Host.Run(0.5f);
+		Assert.Equal(Player.State.Stand, P.GetStateType());
+		Near(new Vector3(0.6f, 2.5f, 2.25f), P.transform.position, 0.1f);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void LedgeHangOnlyRefusesUpAndActionBlocksRegrabForASecond()
+	{
+		LedgeObjectBox ledge = null;
+		Load(() => { ledge = BuildLedge(); ledge.HangOnly = true; });
+		Input.SetAxis("Move Y", 1f);
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.LedgeClimb, 3f));
+		Host.Run(2f);
+		Assert.Equal(Player.State.LedgeClimb, P.GetStateType());
+		Assert.InRange(P.transform.position.y, 0.3f, 0.4f);
+
+		Input.PressKey(KeyCode.Space);
+		Host.Run(0.8f);
+		Assert.NotEqual(Player.State.LedgeClimb, P.GetStateType());
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.LedgeClimb, 0.5f));
+	}
+
+	[Fact]
+	public void LedgeEdgesNearestAndPosOnEdge()
+	{
+		LedgeObjectBox high = null, low = null;
+		LedgeObjectCircle circle = null;
+		Load(() =>
+		{
+			high = BuildLedge();
+			low = Rigs.Box("Low", new Vector3(10f, 1f, 0f), new Vector3(2f, 2f, 2f)).AddComponent<LedgeObjectBox>();
+			GameObject pillar = new GameObject("Pillar");
+			pillar.transform.position = new Vector3(-10f, 0f, 0f);
+			CapsuleCollider cap = pillar.AddComponent<CapsuleCollider>();
+			cap.radius = 1f;
+			cap.height = 2.5f;
+			cap.center = new Vector3(0f, 1.25f, 0f);
+			circle = pillar.AddComponent<LedgeObjectCircle>();
+		});
+		Host.Frame();
+		Assert.All(high.EdgeInfos, e => Assert.True(e.Valid));
+		Assert.All(low.EdgeInfos, e => Assert.False(e.Valid));
+		Assert.Equal(8, circle.EdgeInfos.Length);
+		Assert.NotNull(high.GetComponentInChildren<LedgeTrigger>());
+
+		int index;
+		Vector3 closest;
+		LedgeObject.EdgeInfo edge = high.FindNearestEdgeInfo(new Vector3(3f, 0f, 3.2f), out index, out closest);
+		Assert.Equal(1, index);
+		Near(new Vector3(2f, 0.34f, 3.2f), closest);
+		Near(new Vector3(-1.5f, 0.34f, 2f), high.FindPosOnEdge(high.EdgeInfos[0], new Vector3(-5f, 0f, 0f)));
+		Near(new Vector3(2f, 0.34f, 2.5f), high.FindPosOnEdge(edge, new Vector3(3f, 0f, -9f)));
+
+		// Circle edges (0.77 long) give their midpoint, facing in.
+		edge = circle.FindNearestEdgeInfo(new Vector3(-10f + 3f * 0.924f, 0f, 3f * 0.383f), out index);
+		Assert.Equal(0, index);
+		Vector3 mid = circle.FindPosOnEdge(edge, new Vector3(-5f, 0f, 9f));
+		Near(new Vector3(-10f + 0.854f, 0.34f, 0.354f), mid);
+		Assert.True(Vector3.Dot(edge.TransformDir, new Vector3(-0.924f, 0f, -0.383f)) > 0.99f);
+	}
+
+	[Fact]
+	public void MultiRayStopsAtItsFirstHit()
+	{
+		Load(() => { Rigs.Box("A", new Vector3(0f, 0f, 2f), Vector3.one); Rigs.Box("B", new Vector3(2f, 0f, 2f), Vector3.one); });
+		MultiRay ray = new MultiRay(3);
+		ray.SetStep(new Vector3(-2f, 0f, 0f), Vector3.right, 4f);
+		ray.AddStep(Vector3.forward, 4f);
+		ray.SetStep(new Vector3(0f, 0f, 0f), Vector3.forward, 4f);
+		Assert.True(ray.Cast(~0));
+		Assert.False(ray.Step[0].IsHit);
+		Assert.True(ray.Step[1].IsHit);
+		Assert.Equal("B", ray.Step[1].HitCollider.name);
+		Near(new Vector3(2f, 0f, 1.5f), ray.Step[1].HitPos);
+		Assert.False(ray.Step[2].IsHit);
+		Assert.False(ray.Cast(~0));
+	}
+}
