@@ -69,6 +69,7 @@ public class ClimbTests : TestBase
 		Input.SetAxis("Move Y", 0f);
 		Host.Run(0.5f);
 		Near(new Vector3(0f, 0f, 1.5f), P.transform.position);
+		Assert.Equal((int)PlayerAnim.LadderClimb.Idle, P.Animator.GetInteger("LadderClimbType"));
 
 		Push("Move Y", 1f);
 		Host.Run(1.5f);
@@ -80,10 +81,10 @@ public class ClimbTests : TestBase
 		Input.SetAxis("Move Y", 1f);
 		Assert.True(RunUntil(() => P.GetStateType() == Player.State.Stand, 8f));
 		Input.SetAxis("Move Y", 0f);
+		Near(new Vector3(0f, 4.5f, 2.5f), P.transform.position);
 		Host.Run(1f);
-		Assert.Equal(Player.State.Stand, P.GetStateType());
 		Assert.True(P.IsGrounded());
-		Near(new Vector3(0f, 4.5f, 2.5f), P.transform.position, 0.3f);
+		Assert.InRange(P.transform.position.y, 4.45f, 4.55f);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -102,6 +103,15 @@ public class ClimbTests : TestBase
 		Host.Run(1.5f);
 		Assert.Equal(Player.State.Stand, P.GetStateType());
 		Assert.InRange(P.transform.position.y, -0.05f, 0.05f);
+	}
+
+	[Fact]
+	public void LadderRefusedWhenTheCameraFacesAway()
+	{
+		Load(() => { BuildLadder(); GameObject.Find("PLAYER").transform.rotation = Quaternion.Euler(0f, 180f, 0f); });
+		Input.SetAxis("Move Y", -1f);
+		Assert.False(RunUntil(() => P.GetStateType() == Player.State.LadderClimb, 2f));
+		Assert.True(P.transform.position.z > 1f);
 	}
 
 	[Fact]
@@ -140,6 +150,7 @@ public class ClimbTests : TestBase
 		Input.SetAxis("Move Y", 0f);
 		Host.Run(0.3f);
 		Near(new Vector3(0f, 0.34f, 2f), P.transform.position);
+		Assert.Equal((int)PlayerAnim.LedgeClimb.Idle, P.Animator.GetInteger("LedgeClimbType"));
 
 		Push("Move X", 1f);
 		Host.Run(2.5f);
@@ -180,7 +191,7 @@ public class ClimbTests : TestBase
 		Load(() =>
 		{
 			high = BuildLedge();
-			low = Rigs.Box("Low", new Vector3(10f, 1f, 0f), new Vector3(2f, 2f, 2f)).AddComponent<LedgeObjectBox>();
+			low = Rigs.Box("Low", new Vector3(6f, 1f, 0f), new Vector3(2f, 2f, 2f)).AddComponent<LedgeObjectBox>();
 			GameObject pillar = new GameObject("Pillar");
 			pillar.transform.position = new Vector3(-10f, 0f, 0f);
 			CapsuleCollider cap = pillar.AddComponent<CapsuleCollider>();
