@@ -184,26 +184,43 @@ public class ClimbTests : TestBase
 	}
 
 	[Fact]
-	public void LedgeEdgesNearestAndPosOnEdge()
+	public void LedgeCircleGrabbedAtTheMiddleOfItsNearestSide()
 	{
-		LedgeObjectBox high = null, low = null;
-		LedgeObjectCircle circle = null;
 		Load(() =>
 		{
-			high = BuildLedge();
-			low = Rigs.Box("Low", new Vector3(6f, 1f, 0f), new Vector3(2f, 2f, 2f)).AddComponent<LedgeObjectBox>();
+			Rigs.Managers();
+			Rigs.Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(20f, 1f, 20f));
 			GameObject pillar = new GameObject("Pillar");
-			pillar.transform.position = new Vector3(-10f, 0f, 0f);
+			pillar.transform.position = new Vector3(0f, 0f, 3f);
 			CapsuleCollider cap = pillar.AddComponent<CapsuleCollider>();
 			cap.radius = 1f;
 			cap.height = 2.5f;
 			cap.center = new Vector3(0f, 1.25f, 0f);
-			circle = pillar.AddComponent<LedgeObjectCircle>();
+			pillar.AddComponent<LedgeObjectCircle>();
+			Rigs.Player(Vector3.zero);
+		});
+		Input.SetAxis("Move Y", 1f);
+		Assert.True(RunUntil(() => P.GetStateType() == Player.State.LedgeClimb, 3f));
+		Input.SetAxis("Move Y", 0f);
+		Host.Run(0.5f);
+		// Eight sides of 0.77: the side from 225 to 270 degrees, held at its middle, facing in.
+		Near(new Vector3(-0.354f, 0.34f, 3f - 0.854f), P.transform.position);
+		Near(new Vector3(0.383f, 0f, 0.924f), P.transform.forward);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void LedgeEdgesNearestAndPosOnEdge()
+	{
+		LedgeObjectBox high = null, low = null;
+		Load(() =>
+		{
+			high = BuildLedge();
+			low = Rigs.Box("Low", new Vector3(6f, 1f, 0f), new Vector3(2f, 2f, 2f)).AddComponent<LedgeObjectBox>();
 		});
 		Host.Frame();
 		Assert.All(high.EdgeInfos, e => Assert.True(e.Valid));
 		Assert.All(low.EdgeInfos, e => Assert.False(e.Valid));
-		Assert.Equal(8, circle.EdgeInfos.Length);
 		Assert.NotNull(high.GetComponentInChildren<LedgeTrigger>());
 
 		int index;
@@ -213,13 +230,6 @@ public class ClimbTests : TestBase
 		Near(new Vector3(2f, 0.34f, 3.2f), closest);
 		Near(new Vector3(-1.5f, 0.34f, 2f), high.FindPosOnEdge(high.EdgeInfos[0], new Vector3(-5f, 0f, 0f)));
 		Near(new Vector3(2f, 0.34f, 2.5f), high.FindPosOnEdge(edge, new Vector3(3f, 0f, -9f)));
-
-		// Circle edges (0.77 long) give their midpoint, facing in.
-		edge = circle.FindNearestEdgeInfo(new Vector3(-10f + 3f * 0.924f, 0f, 3f * 0.383f), out index);
-		Assert.Equal(0, index);
-		Vector3 mid = circle.FindPosOnEdge(edge, new Vector3(-5f, 0f, 9f));
-		Near(new Vector3(-10f + 0.854f, 0.34f, 0.354f), mid);
-		Assert.True(Vector3.Dot(edge.TransformDir, new Vector3(-0.924f, 0f, -0.383f)) > 0.99f);
 	}
 
 	[Fact]
