@@ -98,7 +98,7 @@ public class PlayerMoveTests : TestBase
 
 		Input.SetAxis("Move Y", 1f);
 		Host.Run(4f);
-		Assert.InRange(Speed(p), 2.4f, 2.51f);
+		Assert.InRange(Speed(p), 2.2f, 2.51f);
 		Assert.True(p.audio.isPlaying && p.audio.clip == p.CrawlSFX);
 		Assert.InRange(p.CameraPlayer.transform.position.y, 0.9f, 1.1f);
 
@@ -144,7 +144,7 @@ public class PlayerMoveTests : TestBase
 		Player p = Start(Vector3.zero, Floor);
 		Input.SetAxis("Move Y", -1f);
 		Host.Run(4f);
-		Assert.InRange(Speed(p), 3.6f, 3.8f);
+		Assert.InRange(Speed(p), 3.4f, 3.8f);
 		Assert.True(p.rigidbody.velocity.z < 0f && p.BodyMesh.transform.forward.z > 0.99f);
 	}
 

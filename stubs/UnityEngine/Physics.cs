@@ -308,6 +308,8 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		/// Solids this close count as touching, so a resting contact stays one contact.
 		const float Skin = 0.01f;
+		/// Friction of the default material, for every contact.
+		const float Friction = 0.6f;
 
 		static readonly bool[,] sIgnoredLayers = new bool[32, 32];
 		static readonly HashSet<long> sIgnoredPairs = new HashSet<long>();
@@ -513,8 +515,13 @@ namespace UnityEngine
 						Vector3 vi = bi ? bi.velocity : Vector3.zero, vj = bj ? bj.velocity : Vector3.zero;
 						float into = Vector3.Dot(vi - vj, n);
 						if (into >= 0f) continue;
-						if (di) bi.velocity = bi.Free(bi.velocity - n * (into * wi / (wi + wj)));
-						if (dj) bj.velocity = bj.Free(bj.velocity + n * (into * wj / (wi + wj)));
+						// Friction takes the sliding speed down by at most Friction times the speed
+						// lost into the contact.
+						Vector3 slide = vi - vj - n * into;
+						float slip = slide.magnitude;
+						Vector3 stop = slip > 1e-6f ? slide * (Math.Min(slip, Friction * -into) / slip) : Vector3.zero;
+						if (di) bi.velocity = bi.Free(bi.velocity - (n * into + stop) * (wi / (wi + wj)));
+						if (dj) bj.velocity = bj.Free(bj.velocity + (n * into + stop) * (wj / (wi + wj)));
 					}
 				}
 			}
