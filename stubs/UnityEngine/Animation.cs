@@ -31,6 +31,7 @@ namespace UnityEngine
 		readonly Dictionary<AvatarIKGoal, Vector3> mIKPositions = new Dictionary<AvatarIKGoal, Vector3>();
 		readonly Dictionary<AvatarIKGoal, Quaternion> mIKRotations = new Dictionary<AvatarIKGoal, Quaternion>();
 		readonly Dictionary<AvatarIKGoal, float> mIKWeights = new Dictionary<AvatarIKGoal, float>();
+		readonly Dictionary<AvatarIKGoal, float> mIKRotationWeights = new Dictionary<AvatarIKGoal, float>();
 		bool mInitialized;
 		int mCurrent, mNext;
 		float mTime, mNextTime, mBlend, mBlendDuration;
@@ -96,7 +97,7 @@ namespace UnityEngine
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { mIKPositions[goal] = position; }
 		public void SetIKRotation(AvatarIKGoal goal, Quaternion rotation) { mIKRotations[goal] = rotation; }
 		public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { mIKWeights[goal] = weight; }
-		public void SetIKRotationWeight(AvatarIKGoal goal, float weight) { mIKWeights[goal] = weight; }
+		public void SetIKRotationWeight(AvatarIKGoal goal, float weight) { mIKRotationWeights[goal] = weight; }
 		public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return mIKPositions.TryGetValue(goal, out v) ? v : Vector3.zero; }
 		public Quaternion GetIKRotation(AvatarIKGoal goal) { Quaternion q; return mIKRotations.TryGetValue(goal, out q) ? q : Quaternion.identity; }
 		public float GetIKPositionWeight(AvatarIKGoal goal) { float w; return mIKWeights.TryGetValue(goal, out w) ? w : 0f; }
@@ -168,6 +169,5 @@ namespace UnityEngine
 		/// The name of the clip played last.
 		public string playing { get { return mPlaying == null ? null : mPlaying.name; } }
 		public bool isPlaying { get { return mPlaying != null && enabled && Time.time - mStarted < mPlaying.length; } }
-		public void Stop() { mPlaying = null; }
 	}
 }

@@ -34,14 +34,8 @@ namespace UnityEngine
 		public void Pause()
 		{
 			if (!isPlaying) return;
-			mPlayedBefore += Time.time - mStarted;
+			mPlayedBefore = time;
 			mPaused = true;
-		}
-		public void UnPause()
-		{
-			if (!mPaused) return;
-			mPaused = false;
-			mStarted = Time.time;
 		}
 		public void Stop() { mPlaying = mPaused = false; }
 

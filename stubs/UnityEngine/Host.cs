@@ -28,6 +28,8 @@ namespace UnityEngine
 			Gizmos.Clear();
 			Errors.Clear();
 			AudioListener.volume = 1f;
+			SystemInfo.supportsImageEffects = true;
+			RenderSettings.ambientLight = RenderSettings.fogColor = Color.black;
 			Screen.width = 1280;
 			Screen.height = 720;
 			FrameTime = 1f / 60f;

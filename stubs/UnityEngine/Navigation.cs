@@ -28,13 +28,11 @@ namespace UnityEngine
 		public float speed = 3.5f;
 		public float acceleration = 8f;
 		public float angularSpeed = 120f;
-		public float stoppingDistance;
 		Vector3 mDestination;
 		bool mHasPath, mStopped;
+		float mSpeed;
 		NavMeshPath mPath = new NavMeshPath();
 
-		public Vector3 destination { get { return mDestination; } set { SetDestination(value); } }
-		public bool hasPath { get { return mHasPath; } }
 		public NavMeshPath path { get { return mPath; } }
 		public NavMeshPathStatus pathStatus { get { return mPath.status; } }
 
@@ -47,13 +45,12 @@ namespace UnityEngine
 			mStopped = false;
 			return true;
 		}
-		public void Stop() { mStopped = true; }
-		public void Resume() { mStopped = false; }
+		public void Stop() { mStopped = true; mSpeed = 0f; }
 
 		static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }
 		public float remainingDistance { get { return mHasPath ? Flat(mDestination - transform.position).magnitude : 0f; } }
 
-		/// The agents' pass of the frame.
+		/// The agents' pass of the frame: each speeds up at its acceleration toward its speed.
 		internal static void UpdateAgents(float dt)
 		{
 			foreach (NavMeshAgent agent in World.All<NavMeshAgent>())
@@ -62,9 +59,10 @@ namespace UnityEngine
 				Transform t = agent.transform;
 				Vector3 toGo = Flat(agent.mDestination - t.position);
 				float dist = toGo.magnitude;
-				if (dist <= agent.stoppingDistance || dist < 1e-4f) continue;
+				if (dist < 1e-4f) continue;
+				agent.mSpeed = Mathf.Min(agent.speed, agent.mSpeed + agent.acceleration * dt);
 				t.rotation = Quaternion.RotateTowards(t.rotation, Quaternion.LookRotation(toGo), agent.angularSpeed * dt);
-				t.position += toGo / dist * Mathf.Min(agent.speed * dt, dist - agent.stoppingDistance);
+				t.position += toGo / dist * Mathf.Min(agent.mSpeed * dt, dist);
 			}
 		}
 	}

@@ -42,7 +42,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Vector2 mainTextureScale = new Vector2(1f, 1f);
 		public Vector2 mainTextureOffset;
-		public Texture mainTexture;
 		readonly Dictionary<string, float> mFloats = new Dictionary<string, float>();
 		readonly Dictionary<string, Vector4> mVectors = new Dictionary<string, Vector4>();
 
@@ -53,7 +52,6 @@ namespace UnityEngine
 			color = source.color;
 			mainTextureScale = source.mainTextureScale;
 			mainTextureOffset = source.mainTextureOffset;
-			mainTexture = source.mainTexture;
 			foreach (var pair in source.mFloats) mFloats[pair.Key] = pair.Value;
 			foreach (var pair in source.mVectors) mVectors[pair.Key] = pair.Value;
 		}
@@ -101,7 +99,6 @@ namespace UnityEngine
 		public Color startColor = Color.white, endColor = Color.white;
 		public float startWidth = 1f, endWidth = 1f;
 
-		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
@@ -114,11 +111,8 @@ namespace UnityEngine
 		public void Emit(int count) { emitted += count; }
 	}
 
-	public enum LightType { Spot, Directional, Point }
-
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
 		public float intensity = 1f;
 		public Color color = Color.white;
 		public float range = 10f;
@@ -128,8 +122,9 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
+		/// Distance of the near plane, where viewport rays start.
+		const float Near = 0.3f;
 		/// The last frame this camera finished, after its image effects.
 		public RenderTexture image;
 
@@ -149,7 +144,7 @@ namespace UnityEngine
 			float tan = Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			Vector3 local = new Vector3((position.x * 2f - 1f) * tan * aspect, (position.y * 2f - 1f) * tan, 1f);
 			Vector3 dir = transform.TransformDirection(local);
-			return new Ray(transform.position + dir.normalized * nearClipPlane, dir);
+			return new Ray(transform.position + dir * Near, dir);
 		}
 		public Ray ScreenPointToRay(Vector3 position)
 		{
