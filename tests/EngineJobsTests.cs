@@ -194,4 +194,223 @@ public class EngineJobsTests : TestBase
 		Assert.True(lamp.collider.isTrigger);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void LightWithEnergySaverFadesOutAfterThePlayerLeaves()
+	{
+		Player player = null;
+		Light_Controller lamp = null;
+		Load(() =>
+		{
+			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
+			player = Rigs.Player(new Vector3(10f, 0f, 0f));
+			Rigs.Managers();
+			lamp = Lamp("Lamp", new Vector3(0f, 1.5f, 0f), 2f, false);
+			lamp.energySaver = true;
+		});
+		Host.Run(0.5f);
+		Assert.False(lamp.light.enabled);
+		player.transform.position = Vector3.zero;
+		Host.Run(3f);
+		Assert.True(lamp.light.enabled);
+		Assert.Equal(2f, lamp.light.intensity, 0);
+		player.transform.position = new Vector3(10f, 0f, 0f);
+		Host.Run(0.5f);
+		Assert.True(lamp.light.enabled);
+		Host.Run(2f);
+		Assert.False(lamp.light.enabled);
+		Assert.Equal(0f, lamp.light.intensity);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void SetLightingTogglesTheSunAndTheSkyFollowsTheCamera()
+	{
+		Player player = null;
+		Light sun = null;
+		Sky sky = null;
+		MonoBehaviour shafts = null;
+		Load(() =>
+		{
+			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
+			player = Rigs.Player(Vector3.zero);
+			shafts = player.CameraPlayer.gameObject.AddComponent<SunShafts>();
+			Rigs.Managers();
+			new GameObject("SkyCam").AddComponent<Camera>();
+			GameObject skyObj = new GameObject("Sky", typeof(Renderer));
+			sky = skyObj.AddComponent<Sky>();
+			sky.cycle = 10f;
+			sky.windSpeed = 0.1f;
+			GameObject sunObj = new GameObject("Sun");
+			sun = sunObj.AddComponent<Light>();
+			sun.color = new Color(1f, 0.8f, 0.6f);
+			sunObj.AddComponent<Sun_Settings>().ambientAmount = 0.5f;
+			Rigs.Box("Switch", new Vector3(0f, 1f, 6f), new Vector3(4f, 2f, 1f)).collider.isTrigger = true;
+			GameObject.Find("Switch").AddComponent<Set_Lighting>();
+		});
+		Camera cam = player.CameraPlayer.camera;
+		Host.Run(3f);
+		Assert.True(sun.enabled && shafts.enabled && sky.renderer.enabled);
+		Assert.Equal(new Color(0.5f, 0.4f, 0.3f, 0.5f), RenderSettings.ambientLight);
+		Assert.Equal(1000f, cam.farClipPlane);
+		Assert.Equal(cam.transform.position, sky.transform.position);
+		float s = 0.25f + Mathf.PingPong(Time.time * 0.02f, 2f);
+		Assert.Equal(new Vector2(s, s), sky.renderer.material.mainTextureScale);
+		Assert.Equal(new Vector2(0.1f * Time.time, 0f), sky.renderer.material.mainTextureOffset);
+
+		player.transform.position = new Vector3(0f, 0f, 6f);
+		Host.Run(0.5f);
+		Assert.False(Sun_Settings.sunEnabled);
+		Assert.False(sun.enabled || shafts.enabled || sky.renderer.enabled);
+		Assert.Equal(500f, cam.farClipPlane);
+		Assert.NotEqual(Color.black, RenderSettings.ambientLight);
+		Host.Run(1.7f);
+		Assert.Equal(Color.black, RenderSettings.ambientLight);
+		Assert.Equal(cam.transform.position, sky.transform.position);
+
+		player.transform.position = Vector3.zero;
+		Host.Run(0.5f);
+		player.transform.position = new Vector3(0f, 0f, 6f);
+		Host.Run(0.5f);
+		Assert.True(Sun_Settings.sunEnabled && sun.enabled && shafts.enabled && sky.renderer.enabled);
+		Assert.Equal(1000f, cam.farClipPlane);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void LaserSensorBeamsWhileSomethingIsNearAndKillsThePlayerInIt()
+	{
+		int loads = 0;
+		Player player = null;
+		Sensor sensor = null;
+		Load(() =>
+		{
+			loads++;
+			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
+			Rigs.Box("Wall", new Vector3(4f, 1f, 5f), new Vector3(1f, 2f, 10f), "Solid");
+			player = Rigs.Player(new Vector3(0f, 0f, -4f));
+			Rigs.Managers();
+			GameObject go = new GameObject("Sensor", typeof(LineRenderer), typeof(AudioSource));
+			go.transform.position = new Vector3(-3f, 1f, 5f);
+			go.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+			BoxCollider zone = go.AddComponent<BoxCollider>();
+			zone.isTrigger = true;
+			zone.center = new Vector3(0f, 0f, 3f);
+			zone.size = new Vector3(6f, 2f, 6f);
+			go.audio.clip = new AudioClip("Hum", 1f);
+			go.audio.loop = true;
+			new GameObject("Glow", typeof(Light)).transform.parent = go.transform;
+			new GameObject("Smoke", typeof(ParticleSystem)).transform.parent = go.transform;
+			sensor = go.AddComponent<Sensor>();
+			sensor.offDelay = 1f;
+			sensor.deathSFX = new AudioClip("Zap", 1f);
+		});
+		LineRenderer laser = sensor.GetComponent<LineRenderer>();
+		Light glow = sensor.GetComponentInChildren<Light>();
+		Host.Run(0.5f);
+		Assert.False(sensor.beamOn || laser.enabled || glow.enabled || sensor.audio.isPlaying);
+
+		player.transform.position = new Vector3(0f, 0f, 3f);
+		Host.Run(0.5f);
+		Assert.True(sensor.beamOn && laser.enabled && glow.enabled && sensor.audio.isPlaying);
+		Assert.Equal(new Vector3(3.5f, 1f, 5f), laser.positions[1]);
+		Assert.Equal(0.35f, sensor.audio.pitch, 3);
+		Assert.Equal(9.75f, glow.range, 3);
+		Assert.True(sensor.GetComponentInChildren<ParticleSystem>().emitted > 0);
+		Assert.False(player.IsDead);
+
+		player.transform.position = new Vector3(0f, 0f, -4f);
+		Host.Run(0.8f);
+		Assert.True(sensor.beamOn);
+		Host.Run(0.4f);
+		Assert.False(sensor.beamOn || laser.enabled || glow.enabled);
+
+		player.transform.position = new Vector3(0f, 0f, 5f);
+		Host.Run(0.5f);
+		Assert.True(player.IsDead);
+		Assert.True(Fade_VFX.alpha > 0f);
+		Assert.Equal(1, loads);
+		Host.Run(1.7f);
+		Assert.Equal(2, loads);
+		Assert.False(player);
+		Assert.Empty(Host.Errors);
+	}
+
+	static CCTV_Control SecurityCamera(Transform target)
+	{
+		GameObject hub = new GameObject("CCTV");
+		hub.transform.position = new Vector3(0f, 3f, 0f);
+		GameObject head = new GameObject("Head", typeof(LineRenderer), typeof(Light));
+		head.transform.parent = hub.transform;
+		head.transform.localPosition = Vector3.zero;
+		CCTV_Control cctv = hub.AddComponent<CCTV_Control>();
+		cctv.turnRate = 30f;
+		cctv.tiltRate = 20f;
+		cctv.maxTilt = 40f;
+		cctv.isActive = true;
+		cctv.target = target;
+		cctv.laserSFX = new GameObject("LaserSFX").transform;
+		cctv.scanCol1 = Color.green;
+		cctv.targetCol1 = Color.red;
+		cctv.scanMat = new Material();
+		cctv.laserMat = new Material();
+		cctv.alertSFX = cctv.servoSFX_01 = cctv.servoSFX_02 = cctv.deathSFX = new AudioClip("Beep", 0.5f);
+		return cctv;
+	}
+
+	[Fact]
+	public void SecurityCameraScansThenSpotsTracksAndKillsThePlayer()
+	{
+		int loads = 0;
+		Player player = null;
+		CCTV_Control cctv = null;
+		Load(() =>
+		{
+			loads++;
+			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
+			player = Rigs.Player(new Vector3(0f, 0f, -8f));
+			Rigs.Managers();
+			cctv = SecurityCamera(player.transform);
+		});
+		Transform head = cctv.transform.GetChild(0);
+		LineRenderer laser = head.GetComponent<LineRenderer>();
+		Host.Run(1f);
+		Assert.False(cctv.targeted);
+		Assert.Equal(30f, cctv.transform.eulerAngles.y, 0);
+		Assert.Equal(20f, head.eulerAngles.x, 0);
+		Assert.Equal(Color.green, laser.startColor);
+		Assert.Same(cctv.scanMat, laser.material);
+		Assert.Equal((laser.positions[1] - laser.positions[0]).magnitude * 0.5f, laser.endWidth, 3);
+
+		Vector3 ahead = cctv.transform.forward;
+		player.transform.position = new Vector3(ahead.x * 8f, 0f, ahead.z * 8f);
+		Host.Run(0.1f);
+		Assert.True(cctv.targeted);
+		Assert.Equal(Color.red, laser.startColor);
+		Assert.True(player.IsDead);
+		Host.Run(2f);
+		Assert.Equal(2, loads);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void SecurityCameraDoesNotSeeThroughWalls()
+	{
+		Player player = null;
+		CCTV_Control cctv = null;
+		Load(() =>
+		{
+			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
+			Rigs.Box("Wall", new Vector3(0f, 1.5f, 5f), new Vector3(10f, 3f, 0.5f), "Solid");
+			player = Rigs.Player(new Vector3(0f, 0f, 8f));
+			Rigs.Managers();
+			cctv = SecurityCamera(player.transform);
+			cctv.turnRate = 0f;
+		});
+		Host.Run(1f);
+		Assert.False(cctv.targeted, "targeted");
+		Assert.False(player.IsDead, "dead");
+		Assert.True(cctv.transform.GetChild(0).eulerAngles.x > 15f);
+		Assert.Empty(Host.Errors);
+	}
 }
