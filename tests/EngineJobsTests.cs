@@ -14,6 +14,15 @@ public class EngineJobsTests : TestBase
 
 	static Replies Switch() { return new GameObject("Switch").AddComponent<Replies>(); }
 
+	/// A floor, the player and the managers.
+	static Player Level(Vector3 at)
+	{
+		Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
+		Player player = Rigs.Player(at);
+		Rigs.Managers();
+		return player;
+	}
+
 	[Fact]
 	public void CameraDrawsItsImageThroughItsEffects()
 	{
@@ -61,9 +70,7 @@ public class EngineJobsTests : TestBase
 		Random.InitState(1);
 		Load(() =>
 		{
-			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(20f, 1f, 20f), "Solid");
-			Rigs.Player(Vector3.zero);
-			Rigs.Managers();
+			Level(Vector3.zero);
 			new GameObject("Shake").AddComponent<CameraShake>();
 		});
 		Host.Run(1f);
@@ -83,42 +90,24 @@ public class EngineJobsTests : TestBase
 	[Fact]
 	public void DoorPlaysByItsStateThenReportsAndFlips()
 	{
-		AnimationClip open = new AnimationClip("Open", 1.5f), shut = new AnimationClip("Shut", 1f);
-		AudioClip openSFX = new AudioClip("OpenSFX", 2f);
 		Replies replies = null;
 		Door_Animator door = null;
-		Load(() =>
-		{
-			replies = Switch();
-			GameObject go = new GameObject("Door", typeof(Animation), typeof(AudioSource));
-			door = go.AddComponent<Door_Animator>();
-			door.shut = true;
-			door.switches = new GameObject[] { replies.gameObject, null };
-			door.openAnim = open;
-			door.shutAnim = shut;
-			door.openSFX = openSFX;
-			door.shutSFX = new AudioClip("ShutSFX", 1f);
-		});
+		Load(() => { replies = Switch(); door = Rigs.Door(Vector3.zero, replies.gameObject, null); });
 		Host.Frame();
 		door.SendMessage("Activate", replies.gameObject);
-		Assert.Same(open, door.animation.clip);
-		Assert.True(door.animation.isPlaying);
-		Assert.Same(openSFX, door.audio.clip);
-		Assert.True(door.audio.isPlaying);
-		Host.Run(1.4f);
-		Assert.Equal(0, replies.count);
-		Assert.True(door.shut);
+		Assert.Same(door.openAnim, door.animation.clip);
+		Assert.Same(door.openSFX, door.audio.clip);
+		Assert.True(door.animation.isPlaying && door.audio.isPlaying);
+		Host.Run(0.9f);
+		Assert.True(replies.count == 0 && door.shut);
 		Host.Run(0.2f);
-		Assert.Equal(1, replies.count);
-		Assert.Equal(1, replies.wayPoint);
-		Assert.False(door.shut);
+		Assert.True(replies.count == 1 && replies.wayPoint == 1 && !door.shut);
 		Assert.False(door.animation.isPlaying);
 
 		door.SendMessage("Activate", replies.gameObject);
-		Assert.Same(shut, door.animation.clip);
+		Assert.Same(door.shutAnim, door.animation.clip);
 		Host.Run(1.1f);
-		Assert.Equal(2, replies.count);
-		Assert.True(door.shut);
+		Assert.True(replies.count == 2 && door.shut);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -202,9 +191,7 @@ public class EngineJobsTests : TestBase
 		Light_Controller lamp = null;
 		Load(() =>
 		{
-			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
-			player = Rigs.Player(new Vector3(10f, 0f, 0f));
-			Rigs.Managers();
+			player = Level(new Vector3(10f, 0f, 0f));
 			lamp = Lamp("Lamp", new Vector3(0f, 1.5f, 0f), 2f, false);
 			lamp.energySaver = true;
 		});
@@ -232,10 +219,8 @@ public class EngineJobsTests : TestBase
 		MonoBehaviour shafts = null;
 		Load(() =>
 		{
-			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
-			player = Rigs.Player(Vector3.zero);
+			player = Level(Vector3.zero);
 			shafts = player.CameraPlayer.gameObject.AddComponent<SunShafts>();
-			Rigs.Managers();
 			new GameObject("SkyCam").AddComponent<Camera>();
 			GameObject skyObj = new GameObject("Sky", typeof(Renderer));
 			sky = skyObj.AddComponent<Sky>();
@@ -286,10 +271,8 @@ public class EngineJobsTests : TestBase
 		Load(() =>
 		{
 			loads++;
-			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
 			Rigs.Box("Wall", new Vector3(4f, 1f, 5f), new Vector3(1f, 2f, 10f), "Solid");
-			player = Rigs.Player(new Vector3(0f, 0f, -4f));
-			Rigs.Managers();
+			player = Level(new Vector3(0f, 0f, -4f));
 			GameObject go = new GameObject("Sensor", typeof(LineRenderer), typeof(AudioSource));
 			go.transform.position = new Vector3(-3f, 1f, 5f);
 			go.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
@@ -367,9 +350,7 @@ public class EngineJobsTests : TestBase
 		Load(() =>
 		{
 			loads++;
-			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
-			player = Rigs.Player(new Vector3(0f, 0f, -8f));
-			Rigs.Managers();
+			player = Level(new Vector3(0f, 0f, -8f));
 			cctv = SecurityCamera(player.transform);
 		});
 		Transform head = cctv.transform.GetChild(0);
@@ -400,16 +381,13 @@ public class EngineJobsTests : TestBase
 		CCTV_Control cctv = null;
 		Load(() =>
 		{
-			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
 			Rigs.Box("Wall", new Vector3(0f, 1.5f, 5f), new Vector3(10f, 3f, 0.5f), "Solid");
-			player = Rigs.Player(new Vector3(0f, 0f, 8f));
-			Rigs.Managers();
+			player = Level(new Vector3(0f, 0f, 8f));
 			cctv = SecurityCamera(player.transform);
 			cctv.turnRate = 0f;
 		});
 		Host.Run(1f);
-		Assert.False(cctv.targeted, "targeted");
-		Assert.False(player.IsDead, "dead");
+		Assert.False(cctv.targeted || player.IsDead);
 		Assert.True(cctv.transform.GetChild(0).eulerAngles.x > 15f);
 		Assert.Empty(Host.Errors);
 	}
