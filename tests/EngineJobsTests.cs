@@ -308,14 +308,15 @@ public class EngineJobsTests : TestBase
 		Host.Run(0.4f);
 		Assert.False(sensor.beamOn || laser.enabled || glow.enabled);
 
-		player.transform.position = new Vector3(0f, 0f, 5f);
+		Player dying = player;
+		dying.transform.position = new Vector3(0f, 0f, 5f);
 		Host.Run(0.5f);
-		Assert.True(player.IsDead);
+		Assert.True(dying.IsDead);
 		Assert.True(Fade_VFX.alpha > 0f);
 		Assert.Equal(1, loads);
 		Host.Run(1.7f);
 		Assert.Equal(2, loads);
-		Assert.False(player);
+		Assert.False(dying);
 		Assert.Empty(Host.Errors);
 	}
 
