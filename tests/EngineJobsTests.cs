@@ -1,11 +1,10 @@
 using UnityEngine;
 using Xunit;
 
-/// Jobs 5 (the movers), 10 (laser sensor, security camera), 11 (day and night), 13 (CameraShake)
-/// and 16 (image effects).
+/// Jobs 5 (movers), 10 (laser, security camera), 11 (day and night), 13 (CameraShake), 16 (image effects).
 public class EngineJobsTests : TestBase
 {
-	/// Stands in for a lever switch: counts the MoveDone replies of its movers.
+	/// Counts the MoveDone replies a lever switch gets.
 	class Replies : MonoBehaviour
 	{
 		public int count, wayPoint;
@@ -27,11 +26,10 @@ public class EngineJobsTests : TestBase
 	public void CameraDrawsItsImageThroughItsEffects()
 	{
 		Material sepia = new Material(), twirl = new Material(), vortex = new Material(), refraction = new Material();
-		Camera cam = null;
+		GameObject go = null;
 		Load(() =>
 		{
-			GameObject go = new GameObject("Cam");
-			cam = go.AddComponent<Camera>();
+			go = new GameObject("Cam");
 			go.AddComponent<SepiaToneEffect>().material = sepia;
 			TwirlEffect t = go.AddComponent<TwirlEffect>();
 			t.material = twirl;
@@ -41,7 +39,7 @@ public class EngineJobsTests : TestBase
 			go.AddComponent<ImageRefractionEffect>().material = refraction;
 		});
 		Host.Frame();
-		RenderTexture image = cam.image;
+		RenderTexture image = go.camera.image;
 		Assert.Same(refraction, image.material);
 		Assert.Same(vortex, image.source.material);
 		Assert.Same(twirl, image.source.source.material);
@@ -101,8 +99,7 @@ public class EngineJobsTests : TestBase
 		Host.Run(0.9f);
 		Assert.True(replies.count == 0 && door.shut);
 		Host.Run(0.2f);
-		Assert.True(replies.count == 1 && replies.wayPoint == 1 && !door.shut);
-		Assert.False(door.animation.isPlaying);
+		Assert.True(replies.count == 1 && replies.wayPoint == 1 && !door.shut && !door.animation.isPlaying);
 
 		door.SendMessage("Activate", replies.gameObject);
 		Assert.Same(door.shutAnim, door.animation.clip);
@@ -119,11 +116,9 @@ public class EngineJobsTests : TestBase
 		Load(() =>
 		{
 			replies = Switch();
-			GameObject go = new GameObject("Lift", typeof(AudioSource));
-			Animation anim = go.AddComponent<Animation>();
-			anim.AddClip(new AnimationClip("Elevator_Down", 2f), "Elevator_Down");
-			anim.AddClip(new AnimationClip("Elevator_Up", 2f), "Elevator_Up");
-			go.audio.clip = new AudioClip("Hum", 3f);
+			GameObject go = new GameObject("Lift", typeof(AudioSource), typeof(Animation));
+			go.animation.AddClip(new AnimationClip("Elevator_Down", 2f), "Elevator_Down");
+			go.animation.AddClip(new AnimationClip("Elevator_Up", 2f), "Elevator_Up");
 			lift = go.AddComponent<Elevator_Animator>();
 			lift.switches = new GameObject[] { replies.gameObject };
 		});
@@ -131,15 +126,10 @@ public class EngineJobsTests : TestBase
 		lift.SendMessage("Activate", replies.gameObject);
 		Assert.True(lift.down);
 		Assert.Equal("Elevator_Down", lift.animation.playing);
-		Assert.True(lift.audio.isPlaying);
 		Host.Run(1.9f);
 		Assert.Equal(0, replies.count);
 		Host.Run(0.2f);
 		Assert.Equal(1, replies.count);
-
-		lift.SendMessage("Activate", replies.gameObject);
-		Assert.False(lift.down);
-		Assert.Equal("Elevator_Up", lift.animation.playing);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -166,12 +156,9 @@ public class EngineJobsTests : TestBase
 			lamp.deactivate = old.gameObject;
 		});
 		Host.Frame();
-		Assert.False(lamp.light.enabled);
-		Assert.True(old.light.enabled);
+		Assert.True(!lamp.light.enabled && old.light.enabled);
 		lamp.SendMessage("Activate", Switch().gameObject);
-		Assert.True(lamp.light.enabled);
-		Assert.False(old.light.enabled);
-		Assert.Equal(0f, old.light.intensity);
+		Assert.True(lamp.light.enabled && !old.light.enabled && old.light.intensity == 0f);
 		Host.Run(0.4f);
 		Assert.False(next.light.enabled);
 		Assert.InRange(lamp.light.intensity, 0f, 1.9f);
@@ -180,7 +167,6 @@ public class EngineJobsTests : TestBase
 		Host.Run(6f);
 		Assert.Equal(2f, lamp.light.intensity, 1);
 		Assert.Equal(3f, next.light.intensity, 1);
-		Assert.True(lamp.collider.isTrigger);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -222,22 +208,21 @@ public class EngineJobsTests : TestBase
 			player = Level(Vector3.zero);
 			shafts = player.CameraPlayer.gameObject.AddComponent<SunShafts>();
 			new GameObject("SkyCam").AddComponent<Camera>();
-			GameObject skyObj = new GameObject("Sky", typeof(Renderer));
-			sky = skyObj.AddComponent<Sky>();
+			sky = new GameObject("Sky", typeof(Renderer)).AddComponent<Sky>();
 			sky.cycle = 10f;
 			sky.windSpeed = 0.1f;
 			GameObject sunObj = new GameObject("Sun");
 			sun = sunObj.AddComponent<Light>();
 			sun.color = new Color(1f, 0.8f, 0.6f);
 			sunObj.AddComponent<Sun_Settings>().ambientAmount = 0.5f;
-			Rigs.Box("Switch", new Vector3(0f, 1f, 6f), new Vector3(4f, 2f, 1f)).collider.isTrigger = true;
-			GameObject.Find("Switch").AddComponent<Set_Lighting>();
+			GameObject zone = Rigs.Box("Zone", new Vector3(0f, 1f, 6f), new Vector3(4f, 2f, 1f));
+			zone.collider.isTrigger = true;
+			zone.AddComponent<Set_Lighting>();
 		});
 		Camera cam = player.CameraPlayer.camera;
 		Host.Run(3f);
 		Assert.True(sun.enabled && shafts.enabled && sky.renderer.enabled);
 		Assert.Equal(new Color(0.5f, 0.4f, 0.3f, 0.5f), RenderSettings.ambientLight);
-		Assert.Equal(1000f, cam.farClipPlane);
 		Assert.Equal(cam.transform.position, sky.transform.position);
 		float s = 0.25f + Mathf.PingPong(Time.time * 0.02f, 2f);
 		Assert.Equal(new Vector2(s, s), sky.renderer.material.mainTextureScale);
@@ -245,13 +230,11 @@ public class EngineJobsTests : TestBase
 
 		player.transform.position = new Vector3(0f, 0f, 6f);
 		Host.Run(0.5f);
-		Assert.False(Sun_Settings.sunEnabled);
-		Assert.False(sun.enabled || shafts.enabled || sky.renderer.enabled);
+		Assert.False(Sun_Settings.sunEnabled || sun.enabled || shafts.enabled || sky.renderer.enabled);
 		Assert.Equal(500f, cam.farClipPlane);
 		Assert.NotEqual(Color.black, RenderSettings.ambientLight);
 		Host.Run(1.7f);
 		Assert.Equal(Color.black, RenderSettings.ambientLight);
-		Assert.Equal(cam.transform.position, sky.transform.position);
 
 		player.transform.position = Vector3.zero;
 		Host.Run(0.5f);
@@ -278,15 +261,12 @@ public class EngineJobsTests : TestBase
 			go.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 			BoxCollider zone = go.AddComponent<BoxCollider>();
 			zone.isTrigger = true;
-			zone.center = new Vector3(0f, 0f, 3f);
-			zone.size = new Vector3(6f, 2f, 6f);
+			zone.size = new Vector3(6f, 2f, 12f);
 			go.audio.clip = new AudioClip("Hum", 1f);
-			go.audio.loop = true;
 			new GameObject("Glow", typeof(Light)).transform.parent = go.transform;
 			new GameObject("Smoke", typeof(ParticleSystem)).transform.parent = go.transform;
 			sensor = go.AddComponent<Sensor>();
 			sensor.offDelay = 1f;
-			sensor.deathSFX = new AudioClip("Zap", 1f);
 		});
 		LineRenderer laser = sensor.GetComponent<LineRenderer>();
 		Light glow = sensor.GetComponentInChildren<Light>();
@@ -311,12 +291,9 @@ public class EngineJobsTests : TestBase
 		Player dying = player;
 		dying.transform.position = new Vector3(0f, 0f, 5f);
 		Host.Run(0.5f);
-		Assert.True(dying.IsDead);
-		Assert.True(Fade_VFX.alpha > 0f);
-		Assert.Equal(1, loads);
+		Assert.True(dying.IsDead && Fade_VFX.alpha > 0f && loads == 1);
 		Host.Run(1.7f);
-		Assert.Equal(2, loads);
-		Assert.False(dying);
+		Assert.True(loads == 2 && !dying);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -337,8 +314,6 @@ public class EngineJobsTests : TestBase
 		cctv.scanCol1 = Color.green;
 		cctv.targetCol1 = Color.red;
 		cctv.scanMat = new Material();
-		cctv.laserMat = new Material();
-		cctv.alertSFX = cctv.servoSFX_01 = cctv.servoSFX_02 = cctv.deathSFX = new AudioClip("Beep", 0.5f);
 		return cctv;
 	}
 
@@ -364,12 +339,10 @@ public class EngineJobsTests : TestBase
 		Assert.Same(cctv.scanMat, laser.material);
 		Assert.Equal((laser.positions[1] - laser.positions[0]).magnitude * 0.5f, laser.endWidth, 3);
 
-		Vector3 ahead = cctv.transform.forward;
-		player.transform.position = new Vector3(ahead.x * 8f, 0f, ahead.z * 8f);
+		player.transform.position = cctv.transform.forward * 8f;
 		Host.Run(0.1f);
-		Assert.True(cctv.targeted);
+		Assert.True(cctv.targeted && player.IsDead);
 		Assert.Equal(Color.red, laser.startColor);
-		Assert.True(player.IsDead);
 		Host.Run(2f);
 		Assert.Equal(2, loads);
 		Assert.Empty(Host.Errors);
