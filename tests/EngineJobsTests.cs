@@ -146,6 +146,7 @@ public class EngineJobsTests : TestBase
 	[Fact]
 	public void LightWarmsUpStartsTheNextHalfwayAndSwitchesOffItsTarget()
 	{
+		Random.InitState(1);
 		Light_Controller lamp = null, next = null, old = null;
 		Load(() =>
 		{
@@ -248,6 +249,7 @@ public class EngineJobsTests : TestBase
 	[Fact]
 	public void LaserSensorBeamsWhileSomethingIsNearAndKillsThePlayerInIt()
 	{
+		Random.InitState(1);
 		int loads = 0;
 		Player player = null;
 		Sensor sensor = null;
