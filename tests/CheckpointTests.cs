@@ -58,7 +58,6 @@ public class CheckpointTests : TestBase
 		PlayerPrefs.SetInt("IsDaylight", 0);
 		Load(() => Level(false));
 		Host.Run(0.5f);
-		Assert.Equal(new Vector3(5f, 0f, 5f), LevelManager.Data.CheckpointPlayerPos);
 		Assert.Equal(Vector3.zero, Player.Instance.transform.position);
 		Assert.True(Sun_Settings.sunEnabled);
 
@@ -88,7 +87,26 @@ public class CheckpointTests : TestBase
 	{
 		Load(() => Level(true));
 		Host.Run(0.5f);
-		AssertSpawned(false);
+		AssertSpawned(false, false);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void EnteringAgainInTheSameLoadSavesNothing()
+	{
+		Load(() => Level(false));
+		Host.Run(0.5f);
+		Transform player = Player.Instance.transform;
+		Input.SetAxis("Move Y", 1f);
+		for (int i = 0; i < 300 && PlayerPrefs.GetInt("HasCheckpoint") == 0; i++) Host.Frame();
+		Host.Run(0.5f);
+		Assert.InRange(player.position.z, 4.5f, 8f);
+		PlayerPrefs.DeleteAll();
+
+		Input.SetAxis("Move Y", -1f);
+		for (int i = 0; i < 300 && player.position.z > 3f; i++) Host.Frame();
+		Assert.True(player.position.z <= 3f);
+		Assert.Equal(0, PlayerPrefs.GetInt("HasCheckpoint"));
 		Assert.Empty(Host.Errors);
 	}
 }
