@@ -47,6 +47,7 @@ public class CheckpointTests : TestBase
 		Assert.True(!facing || Vector3.Angle(Vector3.right, player.forward) < 1f, "facing " + player.forward);
 		Assert.Equal(daylight, Sun_Settings.sunEnabled);
 		Assert.Equal(daylight, Sun_Settings.Instance.light.enabled);
+		Assert.Equal(daylight, Camera.main.GetComponent<SunShafts>().enabled);
 	}
 
 	[Fact]
@@ -75,9 +76,8 @@ public class CheckpointTests : TestBase
 
 		Host.Run(2.5f);
 		Assert.NotSame(dying, Player.Instance);
-		Assert.True(first == LevelManager.Instance);
+		Assert.True(first && first == LevelManager.Instance);
 		Assert.True(sManager == null);
-		Assert.True(first);
 		AssertSpawned(false);
 		Assert.Empty(Host.Errors);
 	}
@@ -87,6 +87,7 @@ public class CheckpointTests : TestBase
 	{
 		Load(() => Level(true));
 		Host.Run(0.5f);
+		// Facing is left out: the camera's Start, run before the checkpoint's, keeps the old one.
 		AssertSpawned(false, false);
 		Assert.Empty(Host.Errors);
 	}
