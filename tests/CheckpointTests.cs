@@ -67,6 +67,7 @@ public class CheckpointTests : TestBase
 		Input.SetAxis("Move Y", 1f);
 		for (int i = 0; i < 600 && !dying.IsDead; i++) Host.Frame();
 		Assert.True(dying.IsDead);
+		Assert.InRange(dying.transform.position.z, 8f, 9.5f);
 		Input.SetAxis("Move Y", 0f);
 		Assert.Equal(1, PlayerPrefs.GetInt("HasCheckpoint"));
 		Assert.Equal(sCheckpoint.gameObject.GetInstanceID(), PlayerPrefs.GetInt("CheckpointInstanceID"));
