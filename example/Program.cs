@@ -29,10 +29,10 @@ public static class Program
 		for (int frame = 1; frame <= frames; frame++)
 		{
 			float t = frame * Host.FrameTime;
-			// Walk ahead 0.6 s (about 3 m with easing in and out), look down about 28 degrees at the
-			// lever, then press Action.
+			// Walk ahead 0.6 s (the player glides on until the lever stops him), look down about 45
+			// degrees at the lever, then press Action.
 			Input.SetAxis("Move Y", t > 0.5f && t <= 1.1f ? 1f : 0f);
-			Input.SetAxis("Mouse Y", t > 2f && t <= 2.56f ? 0.5f : 0f);
+			Input.SetAxis("Mouse Y", t > 2f && t <= 2.9f ? 0.5f : 0f);
 			if (frame == (int)Math.Round(3f / Host.FrameTime)) Input.PressKey(KeyCode.Space);
 			Host.Frame();
 			if (frame % (int)Math.Round(1f / Host.FrameTime) != 0) continue;
