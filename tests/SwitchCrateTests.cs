@@ -37,13 +37,13 @@ public class SwitchCrateTests : TestBase
 		Assert.Equal(sLever.offCol, sLever.lights.light.color);
 		Assert.All(sDoors, d => Assert.Equal("open", d.animation.playing));
 
-		Host.Run(1.1f);
+		Host.Run(1.7f);
 		Assert.False(sDoors[0].shut);
 		Assert.True(sDoors[1].shut);
 		Assert.False(sLever.up);
 		Assert.False(sLever.CanActivate());
 
-		Host.Run(1.6f);
+		Host.Run(1f);
 		Assert.False(sDoors[1].shut);
 		Assert.True(sLever.up);
 		Assert.True(sLever.CanActivate());
