@@ -159,7 +159,8 @@ namespace UnityEngine
 		{
 			Vector3 m = o - c;
 			float b = Vector3.Dot(m, d), disc = b * b - Vector3.Dot(m, m) + r * r;
-			if (disc < 0f) return float.PositiveInfinity;
+			// A ray passing within 1e-5 of the surface (the tolerance of being on it) only grazes.
+			if (disc < 2e-5f * r) return float.PositiveInfinity;
 			float t = -b - (float)Math.Sqrt(disc);
 			return t >= -1e-5f ? Math.Max(t, 0f) : float.PositiveInfinity;
 		}
