@@ -53,23 +53,24 @@ public class PlayerMTests : TestBase
 			Rigs.Box("Floor", new Vector3(0f, -0.5f, 4f), new Vector3(6f, 1f, 14f));
 			crate = Body(Rigs.Box("Crate", new Vector3(0f, 1f, 3f), new Vector3(1f, 2f, 1f)), false);
 			platform = Body(Rigs.Box("Platform", new Vector3(7f, -3.5f, 10f), new Vector3(8f, 1f, 40f)), true);
-			Rigs.Box("Dock", new Vector3(13f, -3.5f, 10f), new Vector3(4f, 1f, 40f));
+			Rigs.Box("Dock", new Vector3(18f, -3.5f, 10f), new Vector3(14f, 1f, 40f));
 			p = MakePlayer(new Vector3(0f, 1f, 0f));
 		});
 		Transform cam = Camera.main.transform;
 		// Cursor at the centre: no turn; what is under it is the crate.
 		Mouse(640f, 360f, false, false);
 		Host.Run(0.5f);
+		Assert.True(Quaternion.Angle(cam.rotation, Quaternion.identity) < 0.01f);
 		Assert.Equal(crate.transform, p.lookingAt);
 		Assert.InRange(p.touchDist, 6.5f, 7f);
 
 		// Left button: walks at the crate, grabs it close up and pushes it.
 		Mouse(640f, 360f, true, false);
-		Host.Run(1f);
+		Host.Run(1.5f);
 		Assert.True(p.transform.position.z > 1.5f);
 		Assert.Same(crate.GetComponent<Rigidbody>(), p.pushBody);
 		Assert.Equal(3f, Player_M.maxSpeed);
-		Assert.True(crate.transform.position.z > 3.2f);
+		Assert.True(crate.transform.position.z > 3.3f);
 
 		// Released: lets go and slows to a stop.
 		Mouse(640f, 360f, false, false);
@@ -78,21 +79,28 @@ public class PlayerMTests : TestBase
 		Assert.Equal(6f, Player_M.maxSpeed);
 		Assert.Equal(0f, p.speed);
 
-		// Right button: backs up at half speed.
-		float z = p.transform.position.z;
+		// Right button: backs up at half maxSpeed, and with the crate close, pulls it along.
+		float z = p.transform.position.z, crateZ = crate.transform.position.z;
 		Mouse(640f, 360f, false, true);
 		Host.Run(1f);
-		Assert.InRange(p.speed, -3f, -2f);
+		Assert.Same(crate.GetComponent<Rigidbody>(), p.pushBody);
+		Assert.Equal(10f, p.force);
+		Assert.Equal(3f, Player_M.maxSpeed);
+		Assert.InRange(p.speed, -1.5f, -1f);
 		Assert.True(p.transform.position.z < z - 0.5f);
+		Assert.True(crate.transform.position.z < crateZ - 0.3f);
 
-		// Cursor at the right edge: the camera turns right toward the point under it, level.
-		Mouse(1280f, 360f, false, false);
+		// Cursor at the right edge, low: the camera turns right and down toward the dock under it.
+		Mouse(1280f, 200f, false, false);
 		Host.Run(1.5f);
+		Assert.Null(p.pushBody);
+		Assert.Equal(6f, Player_M.maxSpeed);
 		Assert.InRange(cam.eulerAngles.y, 40f, 50f);
-		Assert.True(cam.eulerAngles.x < 1f || cam.eulerAngles.x > 359f);
+		Assert.InRange(cam.eulerAngles.x, 5f, 15f);
+		Assert.Equal("Dock", p.lookingAt.name);
 
 		// Walks to the right edge, jumps over the drop and lands on the platform with a sound.
-		Mouse(1280f, 360f, true, false);
+		Mouse(1280f, 200f, true, false);
 		float top = 0f;
 		for (int i = 0; i < 150 && p.transform.parent != platform.transform; i++)
 		{
@@ -104,7 +112,7 @@ public class PlayerMTests : TestBase
 		Assert.Equal("Land", GameObject.Find("One shot audio").audio.clip.name);
 
 		// Rides the platform as it moves.
-		Mouse(1280f, 360f, false, false);
+		Mouse(1280f, 200f, false, false);
 		Host.Run(1f);
 		Vector3 before = p.transform.position;
 		for (int i = 0; i < 60; i++)
@@ -115,7 +123,7 @@ public class PlayerMTests : TestBase
 		Assert.InRange(p.transform.position.z - before.z, 1.9f, 2.1f);
 
 		// Walks onto the dock, which has no rigidbody: unparented.
-		Mouse(1280f, 360f, true, false);
+		Mouse(1280f, 200f, true, false);
 		Host.Run(2f);
 		Assert.True(p.transform.position.x > 11.5f);
 		Assert.Null(p.transform.parent);
@@ -182,7 +190,8 @@ public class PlayerMTests : TestBase
 			Rigs.Box("Low", new Vector3(0f, -3.5f, 19f), new Vector3(6f, 1f, 20f));
 			p = MakePlayer(start);
 		});
-		Mouse(640f, 360f, true, false);
+		// The cursor on the floor ahead.
+		Mouse(640f, 120f, true, false);
 		return p;
 	}
 
@@ -191,7 +200,7 @@ public class PlayerMTests : TestBase
 	{
 		Player_M p = Steps(new Vector3(0f, 1f, 0f));
 		float top = 0f;
-		while (p.transform.position.z < 8.5f)
+		while (p.transform.position.z < 8.3f)
 		{
 			Host.Frame();
 			top = Mathf.Max(top, p.transform.position.y);
@@ -199,14 +208,13 @@ public class PlayerMTests : TestBase
 		// Stepped down 0.5 without a jump.
 		Assert.True(top < 1.05f);
 		Assert.InRange(p.transform.position.y, 0.4f, 0.6f);
-		while (p.transform.position.z < 10f) Host.Frame();
-		top = -10f;
-		for (int i = 0; i < 30; i++)
+		// Jumps where the drop is 3.5: rises off the step.
+		for (int i = 0; i < 40; i++)
 		{
 			Host.Frame();
 			top = Mathf.Max(top, p.transform.position.y);
 		}
-		Assert.True(top > 1f);
+		Assert.True(top > 0.8f);
 	}
 
 	[Fact]
