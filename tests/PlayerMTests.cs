@@ -179,7 +179,7 @@ public class PlayerMTests : TestBase
 		Assert.Equal(3f, Player_M.maxSpeed);
 	}
 
-	/// Floor at 0 to z 5, a step of 0.5 down to z 9, then a drop of 3.
+	/// Floor at 0 to z 5, a step of 0.5 down to z 9, then a drop of 2.5.
 	static Player_M Steps(Vector3 start)
 	{
 		Player_M p = null;
@@ -208,7 +208,8 @@ public class PlayerMTests : TestBase
 		// Stepped down 0.5 without a jump.
 		Assert.True(top < 1.05f);
 		Assert.InRange(p.transform.position.y, 0.4f, 0.6f);
-		// Jumps where the drop is 3.5: rises off the step.
+		// Jumps where the ground is 3.5 below: rises off the step.
+		top = 0f;
 		for (int i = 0; i < 40; i++)
 		{
 			Host.Frame();
