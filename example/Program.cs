@@ -29,9 +29,9 @@ public static class Program
 		for (int frame = 1; frame <= frames; frame++)
 		{
 			float t = frame * Host.FrameTime;
-			// Walk ahead 0.6 s (the player glides on until the lever stops him), look down about 45
-			// degrees at the lever, then press Action.
-			Input.SetAxis("Move Y", t > 0.5f && t <= 1.1f ? 1f : 0f);
+			// Walk ahead 1.1 s (the player stops about 3.4 on, inside the lever's trigger), look down
+			// about 45 degrees at the lever, then press Action.
+			Input.SetAxis("Move Y", t > 0.5f && t <= 1.6f ? 1f : 0f);
 			Input.SetAxis("Mouse Y", t > 2f && t <= 2.9f ? 0.5f : 0f);
 			if (frame == (int)Math.Round(3f / Host.FrameTime)) Input.PressKey(KeyCode.Space);
 			Host.Frame();
