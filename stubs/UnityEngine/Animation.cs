@@ -56,8 +56,6 @@ namespace UnityEngine
 		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 		public void SetBool(int id, bool value) { mBools[id] = value; }
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-		public bool GetBool(int id) { bool v; return mBools.TryGetValue(id, out v) && v; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
 		void Init()
 		{

@@ -127,13 +127,10 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool held) { Set(button, held); }
 		/// Presses and releases within one frame: Down for the next frame.
 		public static void PressKey(KeyCode key) { sDown.Add(key); }
-		public static void PressButton(string name) { sDown.Add(name); }
 
 		// game side
 		public static float GetAxis(string name) { float v; return sAxes.TryGetValue(name, out v) ? v : 0f; }
-		public static bool GetButton(string name) { return sHeld.Contains(name); }
 		public static bool GetButtonDown(string name) { return sDown.Contains(name); }
-		public static bool GetKey(KeyCode key) { return sHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return sDown.Contains(key); }
 		public static bool GetMouseButton(int button) { return sHeld.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return sDown.Contains(button); }

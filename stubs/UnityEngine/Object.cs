@@ -65,7 +65,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return (Transform)mComponents[0]; } }
-		public bool activeSelf { get { return mActive; } }
 		public bool activeInHierarchy
 		{
 			get { return mActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -84,10 +83,7 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
-				{
-					if (t != null && GetComponent(t) == null) AddComponent(t);
-				}
+				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.mGameObject = this;
@@ -175,7 +171,6 @@ namespace UnityEngine
 	{
 		bool mEnabled = true;
 		public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
-		public bool isActiveAndEnabled { get { return mEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -183,8 +178,6 @@ namespace UnityEngine
 		internal bool mAwoken, mStarted;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { World.StopCoroutinesOf(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Coroutine : YieldInstruction
@@ -210,16 +203,15 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	public sealed class HideInInspector : Attribute { }
 	public sealed class SerializeField : Attribute { }
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Vector3 mLocalPosition = Vector3.zero;
 		Quaternion mLocalRotation = Quaternion.identity;
@@ -229,11 +221,6 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
 		public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value; } }
-		public Vector3 localEulerAngles
-		{
-			get { return mLocalRotation.eulerAngles; }
-			set { mLocalRotation = Quaternion.Euler(value); }
-		}
 
 		public Transform parent
 		{
@@ -250,14 +237,12 @@ namespace UnityEngine
 			}
 		}
 		public Transform root { get { return mParent == null ? this : mParent.root; } }
-		public int childCount { get { return mChildren.Count; } }
 		public Transform GetChild(int index) { return mChildren[index]; }
 		public Transform Find(string name)
 		{
 			foreach (Transform child in mChildren) if (child.name == name) return child;
 			return null;
 		}
-		public IEnumerator GetEnumerator() { return new List<Transform>(mChildren).GetEnumerator(); }
 
 		public Vector3 position
 		{
@@ -301,7 +286,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 translation) { position += rotation * translation; }
 		public void Rotate(Vector3 eulerAngles) { mLocalRotation = mLocalRotation * Quaternion.Euler(eulerAngles); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public void LookAt(Transform target) { LookAt(target.position); }

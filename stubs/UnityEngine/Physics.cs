@@ -164,7 +164,6 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public float stepOffset = 0.3f;
 		public bool isGrounded;
 		public Vector3 velocity;
 
@@ -184,7 +183,6 @@ namespace UnityEngine
 	{
 		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public bool useGravity = true;
@@ -299,7 +297,6 @@ namespace UnityEngine
 		public Rigidbody connectedBody;
 		public Vector3 anchor, connectedAnchor;
 		public float breakForce = float.PositiveInfinity;
-		public float breakTorque = float.PositiveInfinity;
 	}
 
 	public static class Physics
