@@ -132,7 +132,7 @@ public class BoyTests : TestBase
 		Vector3 left = bear.transform.position;
 		attach.position += Vector3.forward;
 		Host.Run(0.5f);
-		Assert.False(bear.gameObject.activeSelf);
+		Assert.False(bear.gameObject.activeInHierarchy);
 		Assert.Equal(left, bear.transform.position);
 	}
 }
