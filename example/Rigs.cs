@@ -20,26 +20,13 @@ public static class Rigs
 	/// head, and the PlayerCamera that follows it.
 	public static Player Player(Vector3 position)
 	{
-		GameObject go = new GameObject("PLAYER");
+		GameObject go = Body("PLAYER", position, 0.3f, 1.8f, 70f);
 		go.layer = LayerMask.NameToLayer("Player");
-		go.transform.position = position;
-		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
-		capsule.radius = 0.3f;
-		capsule.height = 1.8f;
-		capsule.center = new Vector3(0f, 0.9f, 0f);
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.mass = 70f;
-		body.useGravity = false;
-		body.constraints = RigidbodyConstraints.FreezeRotation;
 		go.AddComponent<AudioSource>();
 
-		GameObject mesh = new GameObject("BodyMesh");
-		mesh.transform.parent = go.transform;
-		mesh.transform.localPosition = Vector3.zero;
+		GameObject mesh = Child("BodyMesh", go.transform, Vector3.zero);
 		mesh.AddComponent<Animator>().defaultState = Animator.StringToHash("Base.Idle");
-		GameObject head = new GameObject("Head");
-		head.transform.parent = mesh.transform;
-		head.transform.localPosition = new Vector3(0f, 1.6f, 0.1f);
+		GameObject head = Child("Head", mesh.transform, new Vector3(0f, 1.6f, 0.1f));
 
 		Player player = go.AddComponent<Player>();
 		player.BodyMesh = mesh;
@@ -55,10 +42,8 @@ public static class Rigs
 		player.LedgeGrabSFX = new AudioClip("LedgeGrab", 0.5f);
 		player.LedgePullSFX = new AudioClip("LedgePull", 0.5f);
 
-		GameObject camObj = new GameObject("PlayerCamera");
+		GameObject camObj = Child("PlayerCamera", go.transform, new Vector3(0f, 1.6f, 0f));
 		camObj.tag = "MainCamera";
-		camObj.transform.parent = go.transform;
-		camObj.transform.localPosition = new Vector3(0f, 1.6f, 0f);
 		camObj.AddComponent<Camera>();
 		CameraPlayer cam = camObj.AddComponent<CameraPlayer>();
 		cam.Player = player;
@@ -159,16 +144,7 @@ public static class Rigs
 	/// on the teddy's attach point) and his toy bear held there.
 	public static Boy Boy(Vector3 position)
 	{
-		GameObject go = new GameObject("Boy");
-		go.transform.position = position;
-		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
-		capsule.radius = 0.25f;
-		capsule.height = 1.2f;
-		capsule.center = new Vector3(0f, 0.6f, 0f);
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.mass = 30f;
-		body.useGravity = false;
-		body.constraints = RigidbodyConstraints.FreezeRotation;
+		GameObject go = Body("Boy", position, 0.25f, 1.2f, 30f);
 		go.AddComponent<NavMeshAgent>();
 
 		GameObject mesh = Child("BodyMesh", go.transform, Vector3.zero);
@@ -183,5 +159,22 @@ public static class Rigs
 		bear.AttachObj = attach;
 		boy.Bear = bear;
 		return boy;
+	}
+
+	/// An upright character's root: a capsule standing on the origin and a rigidbody that does not
+	/// tip over or fall by itself (the character's states apply its gravity).
+	static GameObject Body(string name, Vector3 position, float radius, float height, float mass)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = position;
+		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+		capsule.radius = radius;
+		capsule.height = height;
+		capsule.center = new Vector3(0f, height * 0.5f, 0f);
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.mass = mass;
+		body.useGravity = false;
+		body.constraints = RigidbodyConstraints.FreezeRotation;
+		return go;
 	}
 }
