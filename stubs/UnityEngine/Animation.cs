@@ -49,7 +49,6 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) { mFloats[id] = value; }
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public float GetFloat(int id) { float v; return mFloats.TryGetValue(id, out v) ? v : 0f; }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 		public void SetInteger(int id, int value) { mInts[id] = value; }
 		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
 		public int GetInteger(int id) { int v; return mInts.TryGetValue(id, out v) ? v : 0; }
@@ -79,7 +78,6 @@ namespace UnityEngine
 			mBlend = 0f;
 			mBlendDuration = transitionDuration;
 		}
-		public void CrossFade(string stateName, float transitionDuration) { CrossFade(StringToHash(stateName), transitionDuration); }
 
 		public bool IsInTransition(int layerIndex) { return mNext != 0; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

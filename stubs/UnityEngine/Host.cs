@@ -122,7 +122,6 @@ namespace UnityEngine
 
 		// host side
 		public static void SetAxis(string name, float value) { sAxes[name] = value; }
-		public static void SetButton(string name, bool held) { Set(name, held); }
 		public static void SetKey(KeyCode key, bool held) { Set(key, held); }
 		public static void SetMouseButton(int button, bool held) { Set(button, held); }
 		/// Presses and releases within one frame: Down for the next frame.

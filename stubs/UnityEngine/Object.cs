@@ -39,7 +39,6 @@ namespace UnityEngine
 		}
 		public static Object FindObjectOfType(Type type) { return World.FindObjectOfType(type); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)World.FindObjectOfType(typeof(T)); }
-		public static Object Instantiate(Object original) { return World.Instantiate(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return World.Instantiate(original, position, rotation);
@@ -54,7 +53,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -150,11 +148,9 @@ namespace UnityEngine
 		public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
 
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
 		public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { mGameObject.SendMessage(methodName, value); }
 
@@ -239,11 +235,6 @@ namespace UnityEngine
 		}
 		public Transform root { get { return mParent == null ? this : mParent.root; } }
 		public Transform GetChild(int index) { return mChildren[index]; }
-		public Transform Find(string name)
-		{
-			foreach (Transform child in mChildren) if (child.name == name) return child;
-			return null;
-		}
 
 		public Vector3 position
 		{
