@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine's physics: colliders, rigidbodies, queries, contacts and
-// triggers. Written from what the game's scripts call; not the engine's code. Kept plain: no
-// friction, no bounce, no rotation dynamics (a body turns only by MoveRotation or its transform),
-// contacts resolved by moving bodies apart along the least overlap; IgnoreCollision and
-// IgnoreLayerCollision concern solid contacts, not triggers or queries.
+// triggers. Written from what the game's scripts call; not the engine's code. Kept plain: one
+// friction for every contact, no bounce, no rotation dynamics (a body turns only by MoveRotation
+// or its transform), contacts resolved by moving bodies apart along the least overlap;
+// IgnoreCollision and IgnoreLayerCollision concern solid contacts, not triggers or queries.
 using System;
 using System.Collections.Generic;
 
@@ -165,7 +165,6 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float height = 2f;
 		public bool isGrounded;
-		public Vector3 velocity;
 
 		internal override bool GetShape(out Shape shape)
 		{
@@ -182,7 +181,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public float mass = 1f;
-		public float drag;
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public bool useGravity = true;
@@ -264,7 +262,6 @@ namespace UnityEngine
 				{
 					if (useGravity) velocity += Physics.gravity * dt;
 					velocity += mAcceleration * dt + mVelocityChange;
-					if (drag > 0f) velocity *= Mathf.Clamp01(1f - drag * dt);
 					velocity = Free(velocity);
 					if (mMovePosition.HasValue) transform.position = mMovePosition.Value;
 					else transform.position += velocity * dt;
@@ -590,7 +587,6 @@ namespace UnityEngine
 		internal static CollisionFlags MoveController(CharacterController controller, Vector3 motion)
 		{
 			Transform tf = controller.transform;
-			Vector3 start = tf.position;
 			CollisionFlags flags = CollisionFlags.None;
 			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
 			List<KeyValuePair<Collider, Shape>> all = Colliders(false);
@@ -621,7 +617,6 @@ namespace UnityEngine
 				}
 			}
 			controller.isGrounded = (flags & CollisionFlags.Below) != 0;
-			if (Time.deltaTime > 0f) controller.velocity = (tf.position - start) / Time.deltaTime;
 			foreach (ControllerColliderHit hit in hits) World.Message(controller.gameObject, "OnControllerColliderHit", hit, true);
 			return flags;
 		}
