@@ -16,7 +16,7 @@ public class CheckpointTests : TestBase
 		Rigs.Player(Vector3.zero).CameraPlayer.gameObject.AddComponent<SunShafts>();
 		sManager = Rigs.Managers();
 		GameObject sun = new GameObject("Sun");
-		sun.AddComponent<Light>().type = LightType.Directional;
+		sun.AddComponent<Light>();
 		sun.AddComponent<Sun_Settings>().ambientAmount = 0.5f;
 		GameObject sky = new GameObject("Sky");
 		sky.AddComponent<Renderer>();

@@ -111,11 +111,8 @@ namespace UnityEngine
 		public void Emit(int count) { emitted += count; }
 	}
 
-	public enum LightType { Spot, Directional, Point }
-
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
 		public float intensity = 1f;
 		public Color color = Color.white;
 		public float range = 10f;
