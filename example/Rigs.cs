@@ -17,7 +17,7 @@ public static class Rigs
 	}
 
 	/// The PLAYER rig: capsule, rigidbody, sound, Player with a BodyMesh holding the Animator and a
-	/// head, and the PlayerCamera that follows it.
+	/// head, the PlayerCamera that follows it, and its PlayerGroundHelper.
 	public static Player Player(Vector3 position)
 	{
 		GameObject go = Body("PLAYER", position, 0.3f, 1.8f, 70f);
@@ -54,6 +54,7 @@ public static class Rigs
 		cam.LadderClimbHeight = 1.6f;
 		cam.PushPullHeight = 1.4f;
 		player.CameraPlayer = cam;
+		player.PlayerGroundHelper = Child("GroundHelper", go.transform, Vector3.zero).AddComponent<PlayerGroundHelper>();
 		return player;
 	}
 

@@ -59,9 +59,9 @@ public class EdgeDetector : MonoBehaviour
 			{
 				mHitDown[i] = castPos + Vector3.down * DOWN_LENGTH;
 				
-				// A miss on the first ray is not an edge. A later miss ends the scan, and the edge
-				// is the most recent hit before it.
-				if(i > 0)
+				// A miss before any hit is not an edge (only a hit sets the normal). A miss after a
+				// hit ends the scan, and the edge is the most recent hit before it.
+				if(normal != Vector3.zero)
 				{
 					mFoundLastDown = true;
 					break;

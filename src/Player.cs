@@ -24,6 +24,7 @@ public class Player : Actor
 	// ------------------------------
 
 	public CameraPlayer				CameraPlayer;
+	public PlayerGroundHelper		PlayerGroundHelper;
 
 	// ------------------------------
 
@@ -284,6 +285,8 @@ public class Player : Actor
 
 		// Runs last so the states see this frame's input and timers.
 		base.Update();
+
+		PlayerGroundHelper.UpdatePosition(mRayHitGround.collider, transform.position);
 	}
 
 	protected void OnCollisionEnter(Collision collision)

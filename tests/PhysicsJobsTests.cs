@@ -242,18 +242,39 @@ public class PhysicsJobsTests : TestBase
 	}
 
 	[Fact]
-	public void GroundHelperMeasuresHowItsGroundMoved()
+	public void GroundHelperFollowsTheGroundThePlayerStandsOn()
 	{
-		GameObject ground = Rigs.Box("Ground", Vector3.zero, Vector3.one);
-		GameObject other = Rigs.Box("Other", Vector3.zero, Vector3.one);
-		PlayerGroundHelper helper = new GameObject("Helper").AddComponent<PlayerGroundHelper>();
-		Vector3 feet = new Vector3(0.2f, 0.5f, 0f);
-		helper.UpdatePosition(ground.collider, feet);
+		GameObject floor = null;
+		Moving_Rigidbody lift = null;
+		Load(() =>
+		{
+			floor = Floor(new Vector3(0f, -0.5f, 0f), new Vector3(10f, 1f, 10f));
+			Rigs.Player(Vector3.zero);
+			GameObject platform = Floor(new Vector3(0f, -0.1f, 3f), new Vector3(2f, 0.2f, 2f));
+			platform.AddComponent<Rigidbody>().isKinematic = true;
+			platform.AddComponent<AudioSource>();
+			lift = platform.AddComponent<Moving_Rigidbody>();
+			lift.wayPoint = new[] { new Vector3(0f, 1f, 0f) };
+			lift.activateSteps = new[] { false };
+			lift.switches = new GameObject[0];
+			lift.activateOther = new GameObject[0];
+		});
+		Host.Run(0.5f);
+		PlayerGroundHelper helper = Player.Instance.PlayerGroundHelper;
+		Assert.Equal(floor.transform.position, helper.transform.position);
 		Assert.Equal(Vector3.zero, helper.Velocity);
-		ground.transform.position = new Vector3(0.1f, 0f, 0f);
-		helper.UpdatePosition(ground.collider, feet);
-		Assert.Equal(new Vector3(1f, 0f, 0f), helper.Velocity);
-		helper.UpdatePosition(other.collider, feet);
+
+		Input.SetAxis("Move Y", 1f);
+		RunUntil(() => Player.Instance.transform.position.z > 3f, 5f);
+		Input.SetAxis("Move Y", 0f);
+		Host.Run(0.5f);
+		Assert.Equal(lift.transform.position, helper.transform.position);
+		Assert.Equal(Vector3.zero, helper.Velocity);
+		lift.Activate(null);
+		Host.Run(0.3f);
+		Assert.True(helper.Velocity.y > 0f, helper.Velocity.ToString());
+		Host.Run(2f);
+		Assert.Equal(lift.transform.position, helper.transform.position);
 		Assert.Equal(Vector3.zero, helper.Velocity);
 	}
 
@@ -276,6 +297,9 @@ public class PhysicsJobsTests : TestBase
 		Assert.Equal(new Vector3(0f, 0f, 3.2f), probe.Edge);
 		bridge.SetActive(true);
 		probe.transform.position = new Vector3(1f, 1f, 0f);
+		Host.Frame();
+		Assert.Equal(new Vector3(0f, 0f, 3.2f), probe.Edge);
+		probe.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 		Host.Frame();
 		Assert.Equal(new Vector3(0f, 0f, 3.2f), probe.Edge);
 	}
