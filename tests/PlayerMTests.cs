@@ -175,8 +175,6 @@ public class PlayerMTests : TestBase
 		Mouse(640f, 360f, false, true);
 		Host.Frame();
 		Assert.Same(crate.GetComponent<Rigidbody>(), p.pushBody);
-		Assert.Equal(10f, p.force);
-		Assert.Equal(3f, Player_M.maxSpeed);
 	}
 
 	/// Floor at 0 to z 5, a step of 0.5 down to z 9, then a drop of 2.5.

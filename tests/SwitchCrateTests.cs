@@ -151,6 +151,8 @@ public class SwitchCrateTests : TestBase
 		Assert.False(sLever.up);
 		Assert.Equal("open", door.animation.playing);
 		Assert.Equal("Elevator_Down", lift.animation.playing);
+		// The lift's state flips at once, the door's only once its clip has played.
+		Assert.True(lift.down && door.shut);
 
 		// SwitchDown has played: back in Stand while the movers still move; the lever cannot be
 		// pulled.
