@@ -10,7 +10,7 @@ public class CoreTests : TestBase
 	}
 
 	[Fact]
-	public void EscapePausesWithTheLabelAndEscapeAgainResumes()
+	public void EscapePausesWithTheLabelAndThePadsStartResumes()
 	{
 		Load(() => Rigs.Managers());
 		Host.Run(0.5f);
@@ -25,7 +25,7 @@ public class CoreTests : TestBase
 		Assert.Equal(time, Time.time);
 		Assert.True(PausedLabel());
 
-		Input.PressKey(KeyCode.Escape);
+		Input.PressButton("PS4 Start");
 		Host.Frame();
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(PausedLabel());

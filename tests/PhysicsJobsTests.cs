@@ -99,24 +99,34 @@ public class PhysicsJobsTests : TestBase
 	}
 
 	[Fact]
-	public void OneShotActivatorDisablesItsColliderUntilActivate()
+	public void OneShotActivatorDisablesItsColliderSoTheLightStaysOnUntilActivate()
 	{
 		Light lamp = null;
 		GameObject zone = null;
 		Load(() =>
 		{
-			Floor(new Vector3(0f, -0.5f, 0f), new Vector3(10f, 1f, 10f));
+			Floor(new Vector3(0f, -0.5f, 0f), new Vector3(10f, 1f, 20f));
 			Rigs.Player(Vector3.zero);
 			Rigs.Managers();
 			lamp = Lamp();
-			zone = Zone("Zone", new Vector3(0f, 1f, 0f), new Vector3(3f, 2f, 3f));
+			zone = Zone("Zone", new Vector3(0f, 1f, 5f), new Vector3(3f, 2f, 3f));
 			Trigger_Activator activator = zone.AddComponent<Trigger_Activator>();
 			activator.activates = new[] { lamp.gameObject };
-			activator.oneShot = true;
+			activator.oneShot = activator.deactivate = true;
+			activator.delay = 0.5f;
 		});
 		Host.Run(0.5f);
-		Assert.False(zone.collider.enabled);
-		Assert.True(lamp.enabled);
+		Transform player = Player.Instance.transform;
+		Input.SetAxis("Move Y", 1f);
+		RunUntil(() => player.position.z > 3.3f, 5f);
+		Input.SetAxis("Move Y", 0f);
+		Assert.InRange(RunUntil(() => lamp.enabled, 1f), 0.4f, 0.6f);
+		Host.Run(1f);
+		Assert.True(lamp.enabled && player.position.z < 6f);
+		Input.SetAxis("Move Y", 1f);
+		RunUntil(() => player.position.z > 8f, 5f);
+		Host.Run(1f);
+		Assert.True(lamp.enabled && !zone.collider.enabled);
 		zone.SendMessage("Activate");
 		Assert.True(zone.collider.enabled);
 		Assert.Empty(Host.Errors);

@@ -126,6 +126,8 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool held) { Set(button, held); }
 		/// Presses and releases within one frame: Down for the next frame.
 		public static void PressKey(KeyCode key) { sDown.Add(key); }
+		/// Presses and releases a named (pad) button within one frame: Down for the next frame.
+		public static void PressButton(string name) { sDown.Add(name); }
 
 		// game side
 		public static float GetAxis(string name) { float v; return sAxes.TryGetValue(name, out v) ? v : 0f; }

@@ -2,7 +2,10 @@
 // triggers. Written from what the game's scripts call; not the engine's code. Kept plain: one
 // friction for every contact, no bounce, no rotation dynamics (a body turns only by MoveRotation
 // or its transform), contacts resolved by moving bodies apart along the least overlap;
-// IgnoreCollision and IgnoreLayerCollision concern solid contacts, not triggers or queries.
+// IgnoreCollision and IgnoreLayerCollision concern solid contacts, not triggers or queries. As
+// in the engine, a trigger pair gets OnTriggerExit only when the two part while both are
+// enabled: none when one is disabled, deactivated or destroyed inside (enabled again while they
+// overlap, it gets a new OnTriggerEnter).
 using System;
 using System.Collections.Generic;
 
@@ -545,8 +548,14 @@ namespace UnityEngine
 			if (body && body.gameObject != to.gameObject) World.Message(body.gameObject, message, arg, true);
 		}
 
+		/// Whether the collider is still in the world: not destroyed, enabled, its object active.
+		static bool Present(Collider c)
+		{
+			return c && c.enabled && c.gameObject.activeInHierarchy;
+		}
+
 		/// Triggers overlapping a body's collider (rigidbody or character controller): Enter on a
-		/// new overlap, Stay while it lasts, Exit once they part or one is disabled or gone.
+		/// new overlap, Stay while it lasts, Exit once they part while both are present.
 		static void Triggers()
 		{
 			List<KeyValuePair<Collider, Shape>> all = Colliders(true);
@@ -577,7 +586,7 @@ namespace UnityEngine
 			}
 			foreach (KeyValuePair<long, Collider[]> pair in before)
 			{
-				if (now.ContainsKey(pair.Key)) continue;
+				if (now.ContainsKey(pair.Key) || !Present(pair.Value[0]) || !Present(pair.Value[1])) continue;
 				Send(pair.Value[0], "OnTriggerExit", pair.Value[1]);
 				Send(pair.Value[1], "OnTriggerExit", pair.Value[0]);
 			}
