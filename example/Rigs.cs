@@ -25,7 +25,11 @@ public static class Rigs
 		go.AddComponent<AudioSource>();
 
 		GameObject mesh = Child("BodyMesh", go.transform, Vector3.zero);
-		mesh.AddComponent<Animator>().defaultState = Animator.StringToHash("Base.Idle");
+		Animator animator = mesh.AddComponent<Animator>();
+		animator.defaultState = Animator.StringToHash("Base.Idle");
+		animator.AddTransition("Crouch.CrouchIdle", "CrouchType", 1);
+		animator.AddTransition("Crouch.CrawlIdle", "CrouchType", 2);
+		animator.AddTransition("Crouch.Crawl", "CrouchType", 3);
 		GameObject head = Child("Head", mesh.transform, new Vector3(0f, 1.6f, 0.1f));
 
 		Player player = go.AddComponent<Player>();

@@ -87,21 +87,37 @@ public class PlayerMoveTests : TestBase
 	}
 
 	[Fact]
-	public void CrouchCrawlAndStandUpWhileMoving()
+	public void CrawlThroughALowTunnelAndStandUpOutside()
 	{
-		Player p = Start(Vector3.zero, Floor);
+		Player p = Start(Vector3.zero, () =>
+		{
+			Floor();
+			Rigs.Box("Roof", new Vector3(0f, 1.5f, 5f), new Vector3(4f, 1f, 4f), "Solid");	// underside 1.0, z 3..7
+		});
 		Host.Run(0.2f);
 		PressCrouch();
 		Host.Run(0.2f);
-		Assert.Equal(Player.State.Crouch, p.GetStateType());
 		Assert.Equal(p.CrouchCollHeight, p.CapsuleColl.height);
 
 		Input.SetAxis("Move Y", 1f);
-		Host.Run(4f);
+		Host.Run(0.5f);
+		Assert.Equal(p.CrawlCollHeight, p.CapsuleColl.height);
+		while (p.transform.position.z < 5f && Time.time < 10f) Host.Frame();
 		Assert.InRange(Speed(p), 2.2f, 2.51f);
 		Assert.True(p.audio.isPlaying && p.audio.clip == p.CrawlSFX);
-		Assert.InRange(p.CameraPlayer.transform.position.y, 0.9f, 1.1f);
+		Assert.InRange(p.CameraPlayer.transform.position.y, 0.5f, 0.7f);
 
+		// Stopped under the roof he stays crawl-low and cannot stand up.
+		Input.SetAxis("Move Y", 0f);
+		Host.Run(2.5f);
+		PressCrouch();
+		Host.Run(0.5f);
+		Assert.Equal(Player.State.Crouch, p.GetStateType());
+		Assert.Equal(p.CrawlCollHeight, p.CapsuleColl.height);
+		Assert.InRange(p.CameraPlayer.transform.position.y, 0.5f, 0.7f);
+
+		Input.SetAxis("Move Y", 1f);
+		while (p.transform.position.z < 8f && Time.time < 20f) Host.Frame();
 		PressCrouch();
 		Host.Run(0.2f);
 		Assert.Equal(Player.State.Move, p.GetStateType());
@@ -146,26 +162,5 @@ public class PlayerMoveTests : TestBase
 		Host.Run(4f);
 		Assert.InRange(Speed(p), 3.4f, 3.8f);
 		Assert.True(p.rigidbody.velocity.z < 0f && p.BodyMesh.transform.forward.z > 0.99f);
-	}
-
-	[Fact]
-	public void StandingUpIsRefusedUnderALowCeiling()
-	{
-		Player p = Start(Vector3.zero, () =>
-		{
-			Floor();
-			Rigs.Box("Ceiling", new Vector3(0f, 2f, 5f), new Vector3(4f, 1f, 4f), "Solid");	// underside 1.5, z 3..7
-		});
-		Host.Run(0.2f);
-		PressCrouch();
-		Input.SetAxis("Move Y", 1f);
-		while (p.transform.position.z < 4f && Time.time < 10f) Host.Frame();
-		PressCrouch();
-		Host.Run(0.1f);
-		Assert.Equal(Player.State.Crouch, p.GetStateType());
-		while (p.transform.position.z < 7.5f && Time.time < 15f) Host.Frame();
-		PressCrouch();
-		Host.Run(0.1f);
-		Assert.Equal(Player.State.Move, p.GetStateType());
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Animator (parameters, cross-fades between placeholder states,
-// IK goals) and legacy Animation (placeholder clips of a given length). Written from what the
-// game's scripts call; not the engine's code.
+// the controller's transitions on int parameters, IK goals) and legacy Animation (placeholder
+// clips of a given length). Written from what the game's scripts call; not the engine's code.
 using System;
 using System.Collections.Generic;
 
@@ -19,7 +19,7 @@ namespace UnityEngine
 	{
 		/// Every state plays a placeholder clip of this many seconds.
 		internal const float ClipLength = 1f;
-		/// Blend time of the return to the default state once a state has played.
+		/// Blend time of the controller's own moves: into a held state, back to the default state.
 		const float ReturnBlend = 0.25f;
 
 		/// The state the controller starts in and returns to, given by the host.
@@ -28,6 +28,7 @@ namespace UnityEngine
 		readonly Dictionary<int, float> mFloats = new Dictionary<int, float>();
 		readonly Dictionary<int, int> mInts = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> mBools = new Dictionary<int, bool>();
+		readonly Dictionary<int, KeyValuePair<int, int>> mTransitions = new Dictionary<int, KeyValuePair<int, int>>();
 		readonly Dictionary<AvatarIKGoal, Vector3> mIKPositions = new Dictionary<AvatarIKGoal, Vector3>();
 		readonly Dictionary<AvatarIKGoal, Quaternion> mIKRotations = new Dictionary<AvatarIKGoal, Quaternion>();
 		readonly Dictionary<AvatarIKGoal, float> mIKWeights = new Dictionary<AvatarIKGoal, float>();
@@ -55,6 +56,13 @@ namespace UnityEngine
 		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 		public void SetBool(int id, bool value) { mBools[id] = value; }
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+
+		/// Host side, as a controller asset gives it: a looping state, entered and held while the int
+		/// parameter has the value.
+		public void AddTransition(string state, string parameter, int value)
+		{
+			mTransitions[StringToHash(state)] = new KeyValuePair<int, int>(StringToHash(parameter), value);
+		}
 
 		void Init()
 		{
@@ -113,9 +121,13 @@ namespace UnityEngine
 					mNext = 0;
 				}
 			}
-			else if (mCurrent != defaultState && mTime >= ClipLength)
+			else if (mCurrent == defaultState || mTime >= ClipLength || mTransitions.ContainsKey(mCurrent))
 			{
-				CrossFade(defaultState, ReturnBlend);
+				// No cross-fade playing: into the held state whose condition holds, else to the default.
+				int state = defaultState;
+				foreach (KeyValuePair<int, KeyValuePair<int, int>> t in mTransitions)
+					if (GetInteger(t.Value.Key) == t.Value.Value) state = t.Key;
+				if (state != mCurrent) CrossFade(state, ReturnBlend);
 			}
 		}
 
