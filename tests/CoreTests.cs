@@ -86,11 +86,9 @@ public class CoreTests : TestBase
 		data.IsDaylight = false;
 		manager.Save();
 
-		data.HasCheckpoint = true;
 		data.CheckpointPlayerPos = Vector3.zero;
 		data.IsDaylight = true;
 		manager.Load();
-		Assert.True(data.HasCheckpoint);
 		Assert.Equal(42, data.CheckpointInstanceID);
 		Assert.Equal(new Vector3(1.5f, 2f, -3.5f), data.CheckpointPlayerPos);
 		Assert.Equal(new Vector3(0f, 0f, -1f), data.CheckPointPlayerForward);

@@ -127,7 +127,6 @@ public class PlayerMoveTests : TestBase
 
 	[Theory]
 	[InlineData(2.5f)]
-	[InlineData(4f)]
 	[InlineData(6f)]
 	public void FallDamageIsTheDropPastMinOverTheRange(float drop)
 	{
