@@ -32,6 +32,15 @@ public class BoyState : ActorState
         mBoy = (Boy)actor;
 	}
 
+    public override void OnUpdateMesh()
+    {
+        base.OnUpdateMesh();
+
+        // The body mesh was unparented in Awake, so each state copies the root pose to it every frame.
+        mBoy.BodyMesh.transform.position = mBoy.transform.position;
+        mBoy.BodyMesh.transform.rotation = mBoy.transform.rotation;
+    }
+
     /// <summary>
     /// Pushes the shared selectors to the animator every frame; the parameter names must exist in
     /// the controller.

@@ -20,15 +20,6 @@ public class BoyStateSleep : BoyState
         mAnimSleep = BoyAnim.Sleep.None;
     }
 
-    public override void OnUpdateMesh()
-    {
-        base.OnUpdateMesh();
-
-        // The body mesh was unparented in Awake, so sleep copies the root pose to it every frame.
-        mBoy.BodyMesh.transform.position = mBoy.transform.position;
-        mBoy.BodyMesh.transform.rotation = mBoy.transform.rotation;
-    }
-
     public override int GetState()
     {
         return (int)Boy.State.Sleep;
