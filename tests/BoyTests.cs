@@ -34,6 +34,7 @@ public class BoyTests : TestBase
 		Assert.InRange(Dist(boy), 1.9f, 2f);
 		Host.Run(1f);
 		Assert.Equal(stop, boy.transform.position);
+		Assert.Equal(stop, boy.BodyMesh.transform.position);
 		Assert.Null(boy.Bear.transform.parent);
 		Assert.Equal(boy.Bear.AttachObj.transform.position, boy.Bear.transform.position);
 		Assert.Equal(boy.BodyMesh.GetComponent<BoyMesh>().IKObj.position, boy.Animator.GetIKPosition(AvatarIKGoal.RightHand));
@@ -41,7 +42,7 @@ public class BoyTests : TestBase
 	}
 
 	[Fact]
-	public void FollowStandsWithin4WalksBeyondAndStopsWithin2OrAtPathEnd()
+	public void FollowStandsWithin4WalksBeyondAndStopsWithin2()
 	{
 		Boy boy = Scene(new Vector3(3f, 0f, 0f));
 		Host.Run(1f);
@@ -57,12 +58,26 @@ public class BoyTests : TestBase
 		Host.Run(2f);
 		Assert.Equal(stop, boy.transform.position);
 		Assert.Equal(Vector3.forward, boy.Direction);
-		// Far above: he stands at his path's end, 3 units from the player.
-		Player.Instance.transform.position = stop + new Vector3(0f, 3f, 3f);
-		Host.Run(10f);
-		Assert.InRange(Dist(boy), 2.99f, 3.01f);
+	}
+
+	[Fact]
+	public void PlayerOnAWallIsOutOfReachTillHeComesDown()
+	{
+		Boy boy = Scene(new Vector3(0f, 0f, 6f));
+		Rigs.Box("Wall", new Vector3(0f, 1.25f, 10f), new Vector3(4f, 2.5f, 4f));	// face at z 8
+		Host.Run(1f);
+		// Up on the wall: his partial path ends 0.5 short of its face; there he stands.
+		Player.Instance.transform.position = new Vector3(0f, 2.5f, 11.5f);
+		Host.Run(16f);
+		Assert.Equal(NavMeshPathStatus.PathPartial, boy.NavAgent.pathStatus);
+		Assert.InRange(boy.transform.position.z, 7.45f, 7.5f);
+		// Standing two frames running, not setting off again each other frame.
 		Assert.Equal(0, boy.Animator.GetInteger("WalkType"));
+		Host.Frame();
 		Assert.Equal((int)BoyAnim.Idle.Teddy, boy.Animator.GetInteger("IdleType"));
+		Player.Instance.transform.position = new Vector3(0f, 0f, 3f);
+		Host.Run(1f);
+		Assert.True(boy.transform.position.z < 7.3f);
 	}
 
 	[Fact]

@@ -1,6 +1,10 @@
-// Stand-in for the Unity engine's navigation on a flat, open mesh: every path is the straight
-// line to its target, and agents walk it at their speed, turning at their angular speed. Written
-// from what the game's scripts call; not the engine's code.
+// Stand-in for the Unity engine's navigation on a flat, open mesh, written from what the game's
+// scripts call; not the engine's code. A path is the straight line from its start to its target,
+// tested a little (0.1) above the ground: it is complete when the target is within a step (0.5) of
+// the start's height and the line meets no Default or Solid collider; otherwise it is partial and
+// ends on that line the mesh's agent radius (0.5) across the ground before the block (at the
+// target if nothing blocks), and invalid where the block is nearer than that. Agents walk only to
+// the end of their path, at their speed, turning at their angular speed.
 namespace UnityEngine
 {
 	public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
@@ -15,11 +19,22 @@ namespace UnityEngine
 	{
 		public const int AllAreas = -1;
 
+		const float Step = 0.5f, Lift = 0.1f, AgentRadius = 0.5f;
+
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
 		{
-			path.corners = new Vector3[] { sourcePosition, targetPosition };
-			path.status = NavMeshPathStatus.PathComplete;
-			return true;
+			Vector3 line = targetPosition - sourcePosition;
+			Vector3 flat = new Vector3(line.x, 0f, line.z);
+			RaycastHit hit;
+			int mask = (1 << LayerMask.NameToLayer("Default")) | (1 << LayerMask.NameToLayer("Solid"));
+			bool blocked = Physics.Raycast(sourcePosition + Vector3.up * Lift, line, out hit, line.magnitude, mask);
+			// The share of the line the path takes: all of it, or up to the agent radius (across the
+			// ground) short of the block.
+			float share = blocked ? hit.distance / line.magnitude - AgentRadius / flat.magnitude : 1f;
+			if (!blocked && Mathf.Abs(line.y) <= Step) path.status = NavMeshPathStatus.PathComplete;
+			else path.status = share > 0f ? NavMeshPathStatus.PathPartial : NavMeshPathStatus.PathInvalid;
+			path.corners = share > 0f ? new Vector3[] { sourcePosition, sourcePosition + line * share } : new Vector3[0];
+			return share > 0f;
 		}
 	}
 
@@ -39,11 +54,10 @@ namespace UnityEngine
 		public bool SetDestination(Vector3 target)
 		{
 			mPath = new NavMeshPath();
-			NavMesh.CalculatePath(transform.position, target, NavMesh.AllAreas, mPath);
-			mDestination = target;
-			mHasPath = true;
+			mHasPath = NavMesh.CalculatePath(transform.position, target, NavMesh.AllAreas, mPath);
+			if (mHasPath) mDestination = mPath.corners[mPath.corners.Length - 1];
 			mStopped = false;
-			return true;
+			return mHasPath;
 		}
 		/// A disabled agent leaves the mesh: it drops its path and its speed.
 		internal override void EnabledChanged() { if (!enabled) { mHasPath = false; mSpeed = 0f; } }
