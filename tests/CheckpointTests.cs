@@ -4,9 +4,9 @@ using Xunit;
 /// Job 8: checkpoints save the spawn pose and daylight, and a death reload respawns there.
 public class CheckpointTests : TestBase
 {
-	static readonly Vector3 SpawnPos = new Vector3(1f, 0f, 4f);
-	static LevelManager sManager;
-	static Checkpoint sCheckpoint;
+	static readonly Vector3 mSpawnPos = new Vector3(1f, 0f, 4f);
+	static LevelManager mManager;
+	static Checkpoint mCheckpoint;
 
 	/// Level 0: floor, PLAYER, managers, sun, sky, a night zone at z 2, a checkpoint at z 4 whose
 	/// spawn faces +x, and a kill trigger at z 9.
@@ -14,7 +14,7 @@ public class CheckpointTests : TestBase
 	{
 		Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), "Solid");
 		Rigs.Player(Vector3.zero).CameraPlayer.gameObject.AddComponent<SunShafts>();
-		sManager = Rigs.Managers();
+		mManager = Rigs.Managers();
 		GameObject sun = new GameObject("Sun");
 		sun.AddComponent<Light>();
 		sun.AddComponent<Sun_Settings>().ambientAmount = 0.5f;
@@ -23,13 +23,13 @@ public class CheckpointTests : TestBase
 		sky.AddComponent<Sky>().cycle = 10f;
 		new GameObject("SkyCam").AddComponent<Camera>();
 		Trigger("NightZone", 2f).AddComponent<Set_Lighting>();
-		sCheckpoint = Trigger("Checkpoint", 4f).AddComponent<Checkpoint>();
-		sCheckpoint.StartHere = startHere;
+		mCheckpoint = Trigger("Checkpoint", 4f).AddComponent<Checkpoint>();
+		mCheckpoint.StartHere = startHere;
 		GameObject spawn = new GameObject("Spawn");
-		spawn.transform.position = SpawnPos;
+		spawn.transform.position = mSpawnPos;
 		spawn.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-		spawn.transform.parent = sCheckpoint.transform;
-		sCheckpoint.SpawnTransform = spawn.transform;
+		spawn.transform.parent = mCheckpoint.transform;
+		mCheckpoint.SpawnTransform = spawn.transform;
 		Trigger("Kill", 9f).AddComponent<Kill_Collider>().deathSFX = new AudioClip("Death", 1f);
 	}
 
@@ -43,7 +43,7 @@ public class CheckpointTests : TestBase
 	static void AssertSpawned(bool daylight, bool facing = true)
 	{
 		Transform player = Player.Instance.transform;
-		Assert.True(Vector3.Distance(SpawnPos, player.position) < 0.05f, "at " + player.position);
+		Assert.True(Vector3.Distance(mSpawnPos, player.position) < 0.05f, "at " + player.position);
 		Assert.True(!facing || Vector3.Angle(Vector3.right, player.forward) < 1f, "facing " + player.forward);
 		Assert.Equal(daylight, Sun_Settings.sunEnabled);
 		Assert.Equal(daylight, Sun_Settings.Instance.light.enabled);
@@ -62,7 +62,7 @@ public class CheckpointTests : TestBase
 		Assert.Equal(Vector3.zero, Player.Instance.transform.position);
 		Assert.True(Sun_Settings.sunEnabled);
 
-		LevelManager first = sManager;
+		LevelManager first = mManager;
 		Player dying = Player.Instance;
 		Input.SetAxis("Move Y", 1f);
 		for (int i = 0; i < 600 && !dying.IsDead; i++) Host.Frame();
@@ -70,7 +70,7 @@ public class CheckpointTests : TestBase
 		Assert.InRange(dying.transform.position.z, 8f, 9.5f);
 		Input.SetAxis("Move Y", 0f);
 		Assert.Equal(1, PlayerPrefs.GetInt("HasCheckpoint"));
-		Assert.Equal(sCheckpoint.gameObject.GetInstanceID(), PlayerPrefs.GetInt("CheckpointInstanceID"));
+		Assert.Equal(mCheckpoint.gameObject.GetInstanceID(), PlayerPrefs.GetInt("CheckpointInstanceID"));
 		Assert.Equal("(1.0, 0.0, 4.0)", PlayerPrefs.GetString("CheckpointPlayerPos"));
 		Assert.Equal("(1.0, 0.0, 0.0)", PlayerPrefs.GetString("CheckPointPlayerForward"));
 		Assert.Equal(0, PlayerPrefs.GetInt("IsDaylight"));
@@ -78,7 +78,7 @@ public class CheckpointTests : TestBase
 		Host.Run(2.5f);
 		Assert.NotSame(dying, Player.Instance);
 		Assert.True(first && first == LevelManager.Instance);
-		Assert.True(sManager == null);
+		Assert.True(mManager == null);
 		AssertSpawned(false);
 		Assert.Empty(Host.Errors);
 	}

@@ -12,22 +12,22 @@ using Xunit;
 /// </summary>
 public abstract class TestBase : IDisposable
 {
-	static Dictionary<FieldInfo, object> sStatics;
+	static Dictionary<FieldInfo, object> mStatics;
 
 	/// The game's static fields as a new process has them: kept from the first test, put back
 	/// before each one.
 	static void RestoreStatics()
 	{
-		bool first = sStatics == null;
-		if (first) sStatics = new Dictionary<FieldInfo, object>();
+		bool first = mStatics == null;
+		if (first) mStatics = new Dictionary<FieldInfo, object>();
 		foreach (Type t in typeof(Player).Assembly.GetTypes())
 		{
 			if (t.IsGenericTypeDefinition) continue;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				if (f.IsLiteral || f.IsInitOnly) continue;
-				if (first) sStatics[f] = f.GetValue(null);
-				else f.SetValue(null, sStatics[f]);
+				if (first) mStatics[f] = f.GetValue(null);
+				else f.SetValue(null, mStatics[f]);
 			}
 		}
 	}

@@ -20,7 +20,7 @@ namespace UnityEngine
 		/// Every state plays a placeholder clip of this many seconds.
 		internal const float ClipLength = 1f;
 		/// Blend time of the controller's own moves: into a held state, back to the default state.
-		const float ReturnBlend = 0.25f;
+		const float RETURN_BLEND = 0.25f;
 
 		/// The state the controller starts in and returns to, given by the host.
 		public int defaultState;
@@ -127,7 +127,7 @@ namespace UnityEngine
 				int state = defaultState;
 				foreach (KeyValuePair<int, KeyValuePair<int, int>> t in mTransitions)
 					if (GetInteger(t.Value.Key) == t.Value.Value) state = t.Key;
-				if (state != mCurrent) CrossFade(state, ReturnBlend);
+				if (state != mCurrent) CrossFade(state, RETURN_BLEND);
 			}
 		}
 

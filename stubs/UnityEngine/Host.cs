@@ -38,8 +38,8 @@ namespace UnityEngine
 		/// Adds a level to the build settings; its builder creates the level's objects.
 		public static int AddLevel(Action build)
 		{
-			World.Levels.Add(build);
-			return World.Levels.Count - 1;
+			World.mLevels.Add(build);
+			return World.mLevels.Count - 1;
 		}
 
 		public static void Frame() { World.Frame(FrameTime); }
@@ -100,42 +100,42 @@ namespace UnityEngine
 	/// the one frame that follows it.
 	public static class Input
 	{
-		static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
-		static readonly HashSet<object> sHeld = new HashSet<object>();
-		static readonly HashSet<object> sDown = new HashSet<object>();
+		static readonly Dictionary<string, float> mAxes = new Dictionary<string, float>();
+		static readonly HashSet<object> mHeld = new HashSet<object>();
+		static readonly HashSet<object> mDown = new HashSet<object>();
 		public static Vector3 mousePosition;
 
 		internal static void Reset()
 		{
-			sAxes.Clear();
-			sHeld.Clear();
-			sDown.Clear();
+			mAxes.Clear();
+			mHeld.Clear();
+			mDown.Clear();
 			mousePosition = Vector3.zero;
 		}
-		internal static void EndFrame() { sDown.Clear(); }
+		internal static void EndFrame() { mDown.Clear(); }
 
 		static void Set(object key, bool held)
 		{
-			if (held && !sHeld.Contains(key)) sDown.Add(key);
-			if (held) sHeld.Add(key); else sHeld.Remove(key);
+			if (held && !mHeld.Contains(key)) mDown.Add(key);
+			if (held) mHeld.Add(key); else mHeld.Remove(key);
 		}
 
 		// host side
-		public static void SetAxis(string name, float value) { sAxes[name] = value; }
+		public static void SetAxis(string name, float value) { mAxes[name] = value; }
 		public static void SetKey(KeyCode key, bool held) { Set(key, held); }
 		public static void SetMouseButton(int button, bool held) { Set(button, held); }
 		/// Presses and releases within one frame: Down for the next frame.
-		public static void PressKey(KeyCode key) { sDown.Add(key); }
+		public static void PressKey(KeyCode key) { mDown.Add(key); }
 		/// Presses and releases a named (pad) button within one frame: Down for the next frame.
-		public static void PressButton(string name) { sDown.Add(name); }
+		public static void PressButton(string name) { mDown.Add(name); }
 
 		// game side
-		public static float GetAxis(string name) { float v; return sAxes.TryGetValue(name, out v) ? v : 0f; }
-		public static bool GetButtonDown(string name) { return sDown.Contains(name); }
-		public static bool GetKeyDown(KeyCode key) { return sDown.Contains(key); }
-		public static bool GetMouseButton(int button) { return sHeld.Contains(button); }
-		public static bool GetMouseButtonDown(int button) { return sDown.Contains(button); }
-		public static bool anyKey { get { return sHeld.Count > 0 || sDown.Count > 0; } }
+		public static float GetAxis(string name) { float v; return mAxes.TryGetValue(name, out v) ? v : 0f; }
+		public static bool GetButtonDown(string name) { return mDown.Contains(name); }
+		public static bool GetKeyDown(KeyCode key) { return mDown.Contains(key); }
+		public static bool GetMouseButton(int button) { return mHeld.Contains(button); }
+		public static bool GetMouseButtonDown(int button) { return mDown.Contains(button); }
+		public static bool anyKey { get { return mHeld.Count > 0 || mDown.Count > 0; } }
 	}
 
 	/// Kept in a plain text file, a line a key: key, type letter, value (tab separated).
@@ -189,13 +189,13 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		static string[] sLayers;
+		static string[] mLayers;
 
 		/// Reads the layer list of ProjectSettings/TagManager.asset, looked for from the working
 		/// folder and the program's folder upward.
 		static string[] Layers()
 		{
-			if (sLayers != null) return sLayers;
+			if (mLayers != null) return mLayers;
 			List<string> layers = new List<string>();
 			string file = FindSettings(Directory.GetCurrentDirectory()) ?? FindSettings(AppContext.BaseDirectory);
 			bool inLayers = false;
@@ -207,7 +207,7 @@ namespace UnityEngine
 				if (!trimmed.StartsWith("-")) break;
 				layers.Add(trimmed.Substring(1).Trim());
 			}
-			return sLayers = layers.ToArray();
+			return mLayers = layers.ToArray();
 		}
 		static string FindSettings(string dir)
 		{

@@ -333,11 +333,11 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random sRandom = new System.Random();
+		static System.Random mRandom = new System.Random();
 		/// Host side: makes the sequence repeatable.
-		public static void InitState(int seed) { sRandom = new System.Random(seed); }
-		public static float value { get { return (float)sRandom.NextDouble(); } }
-		public static float Range(float min, float max) { return min + (float)sRandom.NextDouble() * (max - min); }
-		public static int Range(int min, int max) { return max <= min ? min : sRandom.Next(min, max); }
+		public static void InitState(int seed) { mRandom = new System.Random(seed); }
+		public static float value { get { return (float)mRandom.NextDouble(); } }
+		public static float Range(float min, float max) { return min + (float)mRandom.NextDouble() * (max - min); }
+		public static int Range(int min, int max) { return max <= min ? min : mRandom.Next(min, max); }
 	}
 }

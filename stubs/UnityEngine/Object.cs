@@ -10,8 +10,8 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int sNextId = 1;
-		int mId = sNextId++;
+		static int mNextId = 1;
+		int mId = mNextId++;
 		internal bool mDestroyed;
 		string mName = "";
 
@@ -125,7 +125,7 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			foreach (GameObject go in World.Objects) if (go && go.name == name && go.activeInHierarchy) return go;
+			foreach (GameObject go in World.mObjects) if (go && go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
 

@@ -304,22 +304,22 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		/// Solids this close count as touching, so a resting contact stays one contact.
-		const float Skin = 0.01f;
+		const float SKIN = 0.01f;
 		/// Friction of the default material, for every contact.
-		const float Friction = 0.6f;
+		const float FRICTION = 0.6f;
 
-		static readonly bool[,] sIgnoredLayers = new bool[32, 32];
-		static readonly HashSet<long> sIgnoredPairs = new HashSet<long>();
-		static Dictionary<long, Collider[]> sContacts = new Dictionary<long, Collider[]>();
-		static Dictionary<long, Collider[]> sTriggers = new Dictionary<long, Collider[]>();
+		static readonly bool[,] mIgnoredLayers = new bool[32, 32];
+		static readonly HashSet<long> mIgnoredPairs = new HashSet<long>();
+		static Dictionary<long, Collider[]> mContacts = new Dictionary<long, Collider[]>();
+		static Dictionary<long, Collider[]> mTriggers = new Dictionary<long, Collider[]>();
 
 		internal static void Reset()
 		{
 			gravity = new Vector3(0f, -9.81f, 0f);
-			Array.Clear(sIgnoredLayers, 0, sIgnoredLayers.Length);
-			sIgnoredPairs.Clear();
-			sContacts.Clear();
-			sTriggers.Clear();
+			Array.Clear(mIgnoredLayers, 0, mIgnoredLayers.Length);
+			mIgnoredPairs.Clear();
+			mContacts.Clear();
+			mTriggers.Clear();
 		}
 
 		static long Key(Collider a, Collider b)
@@ -330,17 +330,17 @@ namespace UnityEngine
 
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
 		{
-			sIgnoredLayers[layer1 & 31, layer2 & 31] = sIgnoredLayers[layer2 & 31, layer1 & 31] = ignore;
+			mIgnoredLayers[layer1 & 31, layer2 & 31] = mIgnoredLayers[layer2 & 31, layer1 & 31] = ignore;
 		}
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
 		{
-			if (ignore) sIgnoredPairs.Add(Key(collider1, collider2));
-			else sIgnoredPairs.Remove(Key(collider1, collider2));
+			if (ignore) mIgnoredPairs.Add(Key(collider1, collider2));
+			else mIgnoredPairs.Remove(Key(collider1, collider2));
 		}
 		/// Whether two solids pass through each other (ignored layers or pair).
 		static bool Ignored(Collider a, Collider b)
 		{
-			return sIgnoredLayers[a.gameObject.layer & 31, b.gameObject.layer & 31] || sIgnoredPairs.Contains(Key(a, b));
+			return mIgnoredLayers[a.gameObject.layer & 31, b.gameObject.layer & 31] || mIgnoredPairs.Contains(Key(a, b));
 		}
 
 		/// Enabled colliders on active objects, with their shapes.
@@ -483,19 +483,19 @@ namespace UnityEngine
 						ci.GetShape(out si);
 						cj.GetShape(out sj);
 						Bounds bi2 = si.bounds, bj2 = sj.bounds;
-						if (Math.Abs(bi2.center.x - bj2.center.x) > bi2.extents.x + bj2.extents.x + Skin
-							|| Math.Abs(bi2.center.y - bj2.center.y) > bi2.extents.y + bj2.extents.y + Skin
-							|| Math.Abs(bi2.center.z - bj2.center.z) > bi2.extents.z + bj2.extents.z + Skin) continue;
+						if (Math.Abs(bi2.center.x - bj2.center.x) > bi2.extents.x + bj2.extents.x + SKIN
+							|| Math.Abs(bi2.center.y - bj2.center.y) > bi2.extents.y + bj2.extents.y + SKIN
+							|| Math.Abs(bi2.center.z - bj2.center.z) > bi2.extents.z + bj2.extents.z + SKIN) continue;
 						Vector3 n;
 						float depth = si.Overlap(sj, out n);
-						if (pass == 0 && depth > -Skin)
+						if (pass == 0 && depth > -SKIN)
 						{
 							// A body resting on something that moves wakes up.
 							if (di && bi.IsSleeping() && bj && bj.velocity != Vector3.zero) bi.WakeUp();
 							if (dj && bj.IsSleeping() && bi && bi.velocity != Vector3.zero) bj.WakeUp();
 							long key = Key(ci, cj);
 							touching[key] = new Collider[] { ci, cj };
-							if (!sContacts.ContainsKey(key))
+							if (!mContacts.ContainsKey(key))
 							{
 								Vector3 relative = (bi ? before[i] : Vector3.zero) - (bj ? before[j] : Vector3.zero);
 								entered.Add(new Collision[]
@@ -512,17 +512,17 @@ namespace UnityEngine
 						Vector3 vi = bi ? bi.velocity : Vector3.zero, vj = bj ? bj.velocity : Vector3.zero;
 						float into = Vector3.Dot(vi - vj, n);
 						if (into >= 0f) continue;
-						// Friction takes the sliding speed down by at most Friction times the speed
+						// Friction takes the sliding speed down by at most FRICTION times the speed
 						// lost into the contact.
 						Vector3 slide = vi - vj - n * into;
 						float slip = slide.magnitude;
-						Vector3 stop = slip > 1e-6f ? slide * (Math.Min(slip, Friction * -into) / slip) : Vector3.zero;
+						Vector3 stop = slip > 1e-6f ? slide * (Math.Min(slip, FRICTION * -into) / slip) : Vector3.zero;
 						if (di) bi.velocity = bi.Free(bi.velocity - (n * into + stop) * (wi / (wi + wj)));
 						if (dj) bj.velocity = bj.Free(bj.velocity + (n * into + stop) * (wj / (wi + wj)));
 					}
 				}
 			}
-			sContacts = touching;
+			mContacts = touching;
 			foreach (Collision[] pair in entered)
 			{
 				Send(pair[1].collider, "OnCollisionEnter", pair[0]);
@@ -576,8 +576,8 @@ namespace UnityEngine
 					if (t.Value.Overlap(c.Value, out n) > 0f) now[Key(t.Key, other)] = new Collider[] { t.Key, other };
 				}
 			}
-			Dictionary<long, Collider[]> before = sTriggers;
-			sTriggers = now;
+			Dictionary<long, Collider[]> before = mTriggers;
+			mTriggers = now;
 			foreach (KeyValuePair<long, Collider[]> pair in now)
 			{
 				string message = before.ContainsKey(pair.Key) ? "OnTriggerStay" : "OnTriggerEnter";

@@ -124,7 +124,7 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public float farClipPlane = 1000f;
 		/// Distance of the near plane, where viewport rays start.
-		const float Near = 0.3f;
+		const float NEAR = 0.3f;
 		/// The last frame this camera finished, after its image effects.
 		public RenderTexture image;
 
@@ -144,7 +144,7 @@ namespace UnityEngine
 			float tan = Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			Vector3 local = new Vector3((position.x * 2f - 1f) * tan * aspect, (position.y * 2f - 1f) * tan, 1f);
 			Vector3 dir = transform.TransformDirection(local);
-			return new Ray(transform.position + dir * Near, dir);
+			return new Ray(transform.position + dir * NEAR, dir);
 		}
 		public Ray ScreenPointToRay(Vector3 position)
 		{

@@ -10,43 +10,43 @@ namespace UnityEngine
 {
 	internal static class World
 	{
-		internal static readonly List<GameObject> Objects = new List<GameObject>();
-		static readonly List<Component> sComponents = new List<Component>();
-		static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
-		static readonly List<KeyValuePair<Object, float>> sDestroy = new List<KeyValuePair<Object, float>>();
-		static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
-		internal static readonly List<Action> Levels = new List<Action>();
-		static int sDeferAwake;
-		static bool sInFrame;
-		static int sPendingLevel = -1;
-		static float sFixedAccum;
+		internal static readonly List<GameObject> mObjects = new List<GameObject>();
+		static readonly List<Component> mComponents = new List<Component>();
+		static readonly List<Coroutine> mCoroutines = new List<Coroutine>();
+		static readonly List<KeyValuePair<Object, float>> mDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<string, MethodInfo> mMethods = new Dictionary<string, MethodInfo>();
+		internal static readonly List<Action> mLevels = new List<Action>();
+		static int mDeferAwake;
+		static bool mInFrame;
+		static int mPendingLevel = -1;
+		static float mFixedAccum;
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in Objects.ToArray()) DestroyNow(go);
-			Objects.Clear();
-			sComponents.Clear();
-			sCoroutines.Clear();
-			sDestroy.Clear();
-			Levels.Clear();
-			sDeferAwake = 0;
-			sInFrame = false;
-			sPendingLevel = -1;
-			sFixedAccum = 0f;
+			foreach (GameObject go in mObjects.ToArray()) DestroyNow(go);
+			mObjects.Clear();
+			mComponents.Clear();
+			mCoroutines.Clear();
+			mDestroy.Clear();
+			mLevels.Clear();
+			mDeferAwake = 0;
+			mInFrame = false;
+			mPendingLevel = -1;
+			mFixedAccum = 0f;
 		}
 
-		internal static void Register(GameObject go) { Objects.Add(go); }
+		internal static void Register(GameObject go) { mObjects.Add(go); }
 
 		internal static void Added(Component c)
 		{
-			sComponents.Add(c);
-			if (sDeferAwake == 0 && c is MonoBehaviour && c.gameObject.activeInHierarchy) Awake((MonoBehaviour)c);
+			mComponents.Add(c);
+			if (mDeferAwake == 0 && c is MonoBehaviour && c.gameObject.activeInHierarchy) Awake((MonoBehaviour)c);
 		}
 
 		internal static void AwakePending()
 		{
-			if (sDeferAwake > 0) return;
-			foreach (Component c in sComponents.ToArray())
+			if (mDeferAwake > 0) return;
+			foreach (Component c in mComponents.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb && !mb.mAwoken && mb.gameObject.activeInHierarchy) Awake(mb);
@@ -61,7 +61,7 @@ namespace UnityEngine
 
 		internal static IEnumerable<MonoBehaviour> Behaviours()
 		{
-			foreach (Component c in sComponents.ToArray())
+			foreach (Component c in mComponents.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb && mb.mAwoken && mb.enabled && mb.gameObject.activeInHierarchy) yield return mb;
@@ -70,7 +70,7 @@ namespace UnityEngine
 
 		internal static IEnumerable<T> All<T>() where T : Component
 		{
-			foreach (Component c in sComponents.ToArray())
+			foreach (Component c in mComponents.ToArray())
 			{
 				if (c && c is T && c.gameObject.activeInHierarchy) yield return (T)c;
 			}
@@ -96,8 +96,8 @@ namespace UnityEngine
 
 		internal static Object FindObjectOfType(Type type)
 		{
-			foreach (Component c in sComponents) if (c && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) return c;
-			foreach (GameObject go in Objects) if (go && type.IsInstanceOfType(go) && go.activeInHierarchy) return go;
+			foreach (Component c in mComponents) if (c && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) return c;
+			foreach (GameObject go in mObjects) if (go && type.IsInstanceOfType(go) && go.activeInHierarchy) return go;
 			return null;
 		}
 
@@ -107,7 +107,7 @@ namespace UnityEngine
 		{
 			string key = type.FullName + ":" + name + ":" + maxParams;
 			MethodInfo found;
-			if (sMethods.TryGetValue(key, out found)) return found;
+			if (mMethods.TryGetValue(key, out found)) return found;
 			for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -115,7 +115,7 @@ namespace UnityEngine
 					if (m.Name == name && m.GetParameters().Length <= maxParams) { found = m; break; }
 				}
 			}
-			sMethods[key] = found;
+			mMethods[key] = found;
 			return found;
 		}
 
@@ -173,7 +173,7 @@ namespace UnityEngine
 			co.mOwner = owner;
 			co.mStack.Push(routine);
 			Advance(co);
-			if (!co.mDone) sCoroutines.Add(co);
+			if (!co.mDone) mCoroutines.Add(co);
 			return co;
 		}
 
@@ -205,7 +205,7 @@ namespace UnityEngine
 
 		static void RunCoroutines(bool endOfFrame)
 		{
-			foreach (Coroutine co in sCoroutines.ToArray())
+			foreach (Coroutine co in mCoroutines.ToArray())
 			{
 				if (co.mDone) continue;
 				if (!co.mOwner || !co.mOwner.gameObject.activeInHierarchy) { co.mDone = true; continue; }
@@ -218,12 +218,12 @@ namespace UnityEngine
 				else resume = Time.frameCount > co.mWaitFrame;
 				if (resume) Advance(co);
 			}
-			sCoroutines.RemoveAll(co => co.mDone);
+			mCoroutines.RemoveAll(co => co.mDone);
 		}
 
 		internal static void StopCoroutinesOf(Object owner)
 		{
-			foreach (Coroutine co in sCoroutines)
+			foreach (Coroutine co in mCoroutines)
 			{
 				if (co.mOwner == owner || co.mOwner.gameObject == owner) co.mDone = true;
 			}
@@ -234,8 +234,8 @@ namespace UnityEngine
 		internal static void Destroy(Object obj, float t)
 		{
 			if (!obj) return;
-			if (!sInFrame && t <= 0f) DestroyNow(obj);
-			else sDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+			if (!mInFrame && t <= 0f) DestroyNow(obj);
+			else mDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -245,10 +245,10 @@ namespace UnityEngine
 			if (go != null)
 			{
 				foreach (Transform child in go.transform.mChildren.ToArray()) DestroyNow(child.gameObject);
-				foreach (Component c in go.mComponents) { c.mDestroyed = true; sComponents.Remove(c); }
+				foreach (Component c in go.mComponents) { c.mDestroyed = true; mComponents.Remove(c); }
 				if (go.transform.parent != null) go.transform.parent.mChildren.Remove(go.transform);
 				go.mDestroyed = true;
-				Objects.Remove(go);
+				mObjects.Remove(go);
 				StopCoroutinesOf(go);
 				return;
 			}
@@ -256,7 +256,7 @@ namespace UnityEngine
 			if (comp is Transform) { DestroyNow(comp.gameObject); return; }
 			comp.mDestroyed = true;
 			comp.gameObject.mComponents.Remove(comp);
-			sComponents.Remove(comp);
+			mComponents.Remove(comp);
 			StopCoroutinesOf(comp);
 		}
 
@@ -264,7 +264,7 @@ namespace UnityEngine
 		{
 			GameObject source = original as GameObject ?? ((Component)original).gameObject;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			sDeferAwake++;
+			mDeferAwake++;
 			GameObject copy = CloneTree(source, null, map);
 			copy.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map)
@@ -273,7 +273,7 @@ namespace UnityEngine
 			}
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
-			sDeferAwake--;
+			mDeferAwake--;
 			AwakePending();
 			return map[original];
 		}
@@ -322,8 +322,8 @@ namespace UnityEngine
 		/// collides, and stays the source of Instantiate.
 		internal static void MakeAsset(GameObject go)
 		{
-			Objects.Remove(go);
-			foreach (Component c in go.mComponents) sComponents.Remove(c);
+			mObjects.Remove(go);
+			foreach (Component c in go.mComponents) mComponents.Remove(c);
 			foreach (Transform child in go.transform.mChildren) MakeAsset(child.gameObject);
 		}
 
@@ -352,27 +352,27 @@ namespace UnityEngine
 
 		internal static void LoadLevel(int index)
 		{
-			if (sInFrame) { sPendingLevel = index; return; }
-			foreach (GameObject go in Objects.ToArray())
+			if (mInFrame) { mPendingLevel = index; return; }
+			foreach (GameObject go in mObjects.ToArray())
 			{
 				if (go && go.transform.parent == null && !go.mKeep) DestroyNow(go);
 			}
 			Application.mLoadedLevel = index;
-			sDeferAwake++;
-			try { Levels[index](); }
-			finally { sDeferAwake--; }
+			mDeferAwake++;
+			try { mLevels[index](); }
+			finally { mDeferAwake--; }
 			AwakePending();
 		}
 
 		internal static void Frame(float dt)
 		{
-			sInFrame = true;
+			mInFrame = true;
 			Time.frameCount++;
 			Time.unscaledDeltaTime = dt;
-			sFixedAccum += dt * Time.timeScale;
-			while (sFixedAccum >= Time.fixedDeltaTime - 1e-6f)
+			mFixedAccum += dt * Time.timeScale;
+			while (mFixedAccum >= Time.fixedDeltaTime - 1e-6f)
 			{
-				sFixedAccum -= Time.fixedDeltaTime;
+				mFixedAccum -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
 				StartPending();
 				CallAll("FixedUpdate");
@@ -390,18 +390,18 @@ namespace UnityEngine
 			GUI.Clear();
 			CallAll("OnGUI");
 			RunCoroutines(true);
-			sInFrame = false;
-			foreach (KeyValuePair<Object, float> pair in sDestroy.ToArray())
+			mInFrame = false;
+			foreach (KeyValuePair<Object, float> pair in mDestroy.ToArray())
 			{
 				if (pair.Value > Time.time) continue;
-				sDestroy.Remove(pair);
+				mDestroy.Remove(pair);
 				DestroyNow(pair.Key);
 			}
 			Input.EndFrame();
-			if (sPendingLevel >= 0)
+			if (mPendingLevel >= 0)
 			{
-				int level = sPendingLevel;
-				sPendingLevel = -1;
+				int level = mPendingLevel;
+				mPendingLevel = -1;
 				LoadLevel(level);
 			}
 		}
