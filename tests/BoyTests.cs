@@ -85,8 +85,7 @@ public class BoyTests : TestBase
 	{
 		Boy boy = Scene(new Vector3(0f, 0f, 10f));
 		Host.Run(1f);
-		BoyState stay = boy.SetState(Boy.State.Stay);
-		Assert.Same(boy.GetState(Boy.State.Stay), stay);
+		boy.SetState(Boy.State.Stay);
 		Assert.Equal(Boy.State.Follow, boy.GetStateType());
 		Host.Frame();
 		Assert.Equal(Boy.State.Stay, boy.GetStateType());

@@ -19,7 +19,7 @@ namespace UnityEngine
 	{
 		public const int AllAreas = -1;
 
-		const float Step = 0.5f, Lift = 0.1f, AgentRadius = 0.5f;
+		const float STEP = 0.5f, LIFT = 0.1f, AGENT_RADIUS = 0.5f;
 
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
 		{
@@ -27,11 +27,11 @@ namespace UnityEngine
 			Vector3 flat = new Vector3(line.x, 0f, line.z);
 			RaycastHit hit;
 			int mask = (1 << LayerMask.NameToLayer("Default")) | (1 << LayerMask.NameToLayer("Solid"));
-			bool blocked = Physics.Raycast(sourcePosition + Vector3.up * Lift, line, out hit, line.magnitude, mask);
+			bool blocked = Physics.Raycast(sourcePosition + Vector3.up * LIFT, line, out hit, line.magnitude, mask);
 			// The share of the line the path takes: all of it, or up to the agent radius (across the
 			// ground) short of the block.
-			float share = blocked ? hit.distance / line.magnitude - AgentRadius / flat.magnitude : 1f;
-			if (!blocked && Mathf.Abs(line.y) <= Step) path.status = NavMeshPathStatus.PathComplete;
+			float share = blocked ? hit.distance / line.magnitude - AGENT_RADIUS / flat.magnitude : 1f;
+			if (!blocked && Mathf.Abs(line.y) <= STEP) path.status = NavMeshPathStatus.PathComplete;
 			else path.status = share > 0f ? NavMeshPathStatus.PathPartial : NavMeshPathStatus.PathInvalid;
 			path.corners = share > 0f ? new Vector3[] { sourcePosition, sourcePosition + line * share } : new Vector3[0];
 			return share > 0f;
