@@ -1,38 +1,33 @@
-// Stand-in for the Unity engine's Animator (parameters, cross-fades between placeholder states,
-// the controller's transitions on int parameters, IK goals) and legacy Animation (placeholder
-// clips of a given length). Written from what the game's scripts call; not the engine's code.
-using System;
+// Stand-in for the Unity engine's Animator (int parameters, cross-fades between placeholder
+// states, the controller's transitions on them, IK positions; float and bool parameters, IK
+// rotations and weights are taken, not kept, as nothing reads them) and legacy Animation
+// (placeholder clips of a given length). Written from what the game's scripts call; not the
+// engine's code.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+	public enum AvatarIKGoal { RightHand }
 
 	public struct AnimatorStateInfo
 	{
 		public int nameHash;
 		public float normalizedTime;
-		public float length { get { return Animator.ClipLength; } }
 	}
 
 	public class Animator : Behaviour
 	{
 		/// Every state plays a placeholder clip of this many seconds.
-		internal const float ClipLength = 1f;
+		const float CLIP_LENGTH = 1f;
 		/// Blend time of the controller's own moves: into a held state, back to the default state.
 		const float RETURN_BLEND = 0.25f;
 
 		/// The state the controller starts in and returns to, given by the host.
 		public int defaultState;
 
-		readonly Dictionary<int, float> mFloats = new Dictionary<int, float>();
 		readonly Dictionary<int, int> mInts = new Dictionary<int, int>();
-		readonly Dictionary<int, bool> mBools = new Dictionary<int, bool>();
 		readonly Dictionary<int, KeyValuePair<int, int>> mTransitions = new Dictionary<int, KeyValuePair<int, int>>();
 		readonly Dictionary<AvatarIKGoal, Vector3> mIKPositions = new Dictionary<AvatarIKGoal, Vector3>();
-		readonly Dictionary<AvatarIKGoal, Quaternion> mIKRotations = new Dictionary<AvatarIKGoal, Quaternion>();
-		readonly Dictionary<AvatarIKGoal, float> mIKWeights = new Dictionary<AvatarIKGoal, float>();
-		readonly Dictionary<AvatarIKGoal, float> mIKRotationWeights = new Dictionary<AvatarIKGoal, float>();
 		bool mInitialized;
 		int mCurrent, mNext;
 		float mTime, mNextTime, mBlend, mBlendDuration;
@@ -47,15 +42,11 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetFloat(int id, float value) { mFloats[id] = value; }
-		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-		public float GetFloat(int id) { float v; return mFloats.TryGetValue(id, out v) ? v : 0f; }
-		public void SetInteger(int id, int value) { mInts[id] = value; }
-		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-		public int GetInteger(int id) { int v; return mInts.TryGetValue(id, out v) ? v : 0; }
+		public void SetFloat(string name, float value) { }
+		public void SetInteger(string name, int value) { mInts[StringToHash(name)] = value; }
+		int GetInteger(int id) { int v; return mInts.TryGetValue(id, out v) ? v : 0; }
 		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-		public void SetBool(int id, bool value) { mBools[id] = value; }
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+		public void SetBool(string name, bool value) { }
 
 		/// Host side, as a controller asset gives it: a looping state, entered and held while the int
 		/// parameter has the value.
@@ -91,20 +82,18 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Init();
-			return new AnimatorStateInfo { nameHash = mCurrent, normalizedTime = mTime / ClipLength };
+			return new AnimatorStateInfo { nameHash = mCurrent, normalizedTime = mTime / CLIP_LENGTH };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
 		{
-			return mNext == 0 ? new AnimatorStateInfo() : new AnimatorStateInfo { nameHash = mNext, normalizedTime = mNextTime / ClipLength };
+			return mNext == 0 ? new AnimatorStateInfo() : new AnimatorStateInfo { nameHash = mNext, normalizedTime = mNextTime / CLIP_LENGTH };
 		}
 
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { mIKPositions[goal] = position; }
-		public void SetIKRotation(AvatarIKGoal goal, Quaternion rotation) { mIKRotations[goal] = rotation; }
-		public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { mIKWeights[goal] = weight; }
-		public void SetIKRotationWeight(AvatarIKGoal goal, float weight) { mIKRotationWeights[goal] = weight; }
+		public void SetIKRotation(AvatarIKGoal goal, Quaternion rotation) { }
+		public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { }
+		public void SetIKRotationWeight(AvatarIKGoal goal, float weight) { }
 		public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return mIKPositions.TryGetValue(goal, out v) ? v : Vector3.zero; }
-		public Quaternion GetIKRotation(AvatarIKGoal goal) { Quaternion q; return mIKRotations.TryGetValue(goal, out q) ? q : Quaternion.identity; }
-		public float GetIKPositionWeight(AvatarIKGoal goal) { float w; return mIKWeights.TryGetValue(goal, out w) ? w : 0f; }
 
 		void Advance(float dt)
 		{
@@ -121,7 +110,7 @@ namespace UnityEngine
 					mNext = 0;
 				}
 			}
-			else if (mCurrent == defaultState || mTime >= ClipLength || mTransitions.ContainsKey(mCurrent))
+			else if (mCurrent == defaultState || mTime >= CLIP_LENGTH || mTransitions.ContainsKey(mCurrent))
 			{
 				// No cross-fade playing: into the held state whose condition holds, else to the default.
 				int state = defaultState;
@@ -146,7 +135,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length = 1f;
-		public AnimationClip() { }
 		/// Host side: a placeholder clip.
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 	}
@@ -163,10 +151,9 @@ namespace UnityEngine
 			mClips[newName] = clip;
 			if (this.clip == null) this.clip = clip;
 		}
-		public AnimationClip this[string name] { get { AnimationClip c; return mClips.TryGetValue(name, out c) ? c : null; } }
 
 		public bool Play() { return Start(clip); }
-		public bool Play(string animation) { return Start(this[animation]); }
+		public bool Play(string animation) { AnimationClip c; mClips.TryGetValue(animation, out c); return Start(c); }
 		bool Start(AnimationClip c)
 		{
 			if (c == null) return false;

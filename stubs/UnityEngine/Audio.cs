@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length = 1f;
-		public AudioClip() { }
 		/// Host side: a placeholder clip.
 		public AudioClip(string name, float length) { this.name = name; this.length = length; }
 	}
@@ -40,7 +39,7 @@ namespace UnityEngine
 		public void Stop() { mPlaying = mPaused = false; }
 
 		/// Seconds played of the clip.
-		public float time { get { return mPlayedBefore + (mPaused || !mPlaying ? 0f : Time.time - mStarted) * pitch; } }
+		float time { get { return mPlayedBefore + (mPaused || !mPlaying ? 0f : Time.time - mStarted) * pitch; } }
 		public bool isPlaying
 		{
 			get
