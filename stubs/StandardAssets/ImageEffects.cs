@@ -4,12 +4,10 @@ using UnityEngine;
 
 public static class ImageEffects
 {
-	/// Puts the distortion's angle, centre and radius into the material, then draws source into
-	/// destination through it.
+	/// Draws source into destination through the material; the distortion's angle, centre and
+	/// radius go to the shader, which does not run here.
 	public static void RenderDistortion(Material material, RenderTexture source, RenderTexture destination, float angle, Vector2 center, Vector2 radius)
 	{
-		material.SetFloat("_Angle", angle);
-		material.SetVector("_CenterRadius", new Vector4(center.x, center.y, radius.x, radius.y));
 		BlitWithMaterial(material, source, destination);
 	}
 

@@ -235,9 +235,7 @@ namespace UnityEngine
 		public class Drawn
 		{
 			public string kind, text;
-			public Rect position;
 			public Color color;
-			public Texture texture;
 		}
 		public static readonly List<Drawn> drawn = new List<Drawn>();
 		public static Color color = Color.white;
@@ -246,12 +244,12 @@ namespace UnityEngine
 
 		public static string TextField(Rect position, string text)
 		{
-			drawn.Add(new Drawn { kind = "TextField", position = position, text = text, color = color });
+			drawn.Add(new Drawn { kind = "TextField", text = text, color = color });
 			return text;
 		}
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
 		{
-			drawn.Add(new Drawn { kind = "DrawTexture", position = position, texture = image, color = color });
+			drawn.Add(new Drawn { kind = "DrawTexture", color = color });
 		}
 	}
 

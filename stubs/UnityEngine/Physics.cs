@@ -600,7 +600,7 @@ namespace UnityEngine
 			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
 			List<KeyValuePair<Collider, Shape>> all = Colliders(false);
 			all.RemoveAll(p => p.Key.gameObject == controller.gameObject || Ignored(p.Key, controller));
-			int steps = Mathf.Clamp((int)Math.Ceiling(motion.magnitude / Math.Max(controller.radius * 0.5f, 0.01f)), 1, 50);
+			int steps = Math.Clamp((int)Math.Ceiling(motion.magnitude / Math.Max(controller.radius * 0.5f, 0.01f)), 1, 50);
 			for (int s = 0; s < steps; s++)
 			{
 				tf.position += motion / steps;

@@ -132,7 +132,7 @@ namespace UnityEngine
 				Vector3 l = ToLocal(hit.point);
 				int best = 0;
 				for (int i = 1; i < 3; i++) if (Math.Abs(l[i]) - half[i] > Math.Abs(l[best]) - half[best]) best = i;
-				hit.normal = Axis(best) * Mathf.Sign(l[best]);
+				hit.normal = Axis(best) * (l[best] >= 0f ? 1f : -1f);
 			}
 			return true;
 		}

@@ -1,16 +1,10 @@
 // Stand-in for the Unity engine's lights, renderers, materials, textures, cameras and image
 // pass: values are kept, nothing is drawn; a camera hands its frame through its effects'
 // OnRenderImage. Written from what the game's scripts call; not the engine's code.
-using System.Collections.Generic;
+using System;
 
 namespace UnityEngine
 {
-	public struct Vector4
-	{
-		public float x, y, z, w;
-		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-	}
-
 	public static class RenderSettings
 	{
 		public static Color ambientLight = Color.black;
@@ -26,8 +20,7 @@ namespace UnityEngine
 	public class Texture : Object { }
 	public class Texture2D : Texture
 	{
-		public int width, height;
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 	}
 
 	/// A frame image: what it was copied from and through which material.
@@ -42,23 +35,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Vector2 mainTextureScale = new Vector2(1f, 1f);
 		public Vector2 mainTextureOffset;
-		readonly Dictionary<string, float> mFloats = new Dictionary<string, float>();
-		readonly Dictionary<string, Vector4> mVectors = new Dictionary<string, Vector4>();
-
-		public Material() { }
-		public Material(Material source)
-		{
-			name = source.name;
-			color = source.color;
-			mainTextureScale = source.mainTextureScale;
-			mainTextureOffset = source.mainTextureOffset;
-			foreach (var pair in source.mFloats) mFloats[pair.Key] = pair.Value;
-			foreach (var pair in source.mVectors) mVectors[pair.Key] = pair.Value;
-		}
-		public void SetFloat(string name, float value) { mFloats[name] = value; }
-		public float GetFloat(string name) { float v; return mFloats.TryGetValue(name, out v) ? v : 0f; }
-		public void SetVector(string name, Vector4 value) { mVectors[name] = value; }
-		public Vector4 GetVector(string name) { Vector4 v; return mVectors.TryGetValue(name, out v) ? v : new Vector4(); }
 	}
 
 	public static class Graphics
@@ -75,33 +51,28 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material sharedMaterial;
-		/// The renderer's own copy of its material, made on first use.
+		/// The renderer's own material, made on first use.
 		public Material material
 		{
 			get
 			{
-				if (!mOwnMaterial)
-				{
-					mOwnMaterial = sharedMaterial ? new Material(sharedMaterial) : new Material();
-					sharedMaterial = mOwnMaterial;
-				}
-				return mOwnMaterial;
+				if (!mMaterial) mMaterial = new Material();
+				return mMaterial;
 			}
-			set { sharedMaterial = mOwnMaterial = value; }
+			set { mMaterial = value; }
 		}
-		Material mOwnMaterial;
+		Material mMaterial;
 	}
 
 	public class LineRenderer : Renderer
 	{
 		public Vector3[] positions = new Vector3[2];
-		public Color startColor = Color.white, endColor = Color.white;
-		public float startWidth = 1f, endWidth = 1f;
+		public Color startColor = Color.white;
+		public float endWidth = 1f;
 
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetColors(Color start, Color end) { startColor = start; }
+		public void SetWidth(float start, float end) { endWidth = end; }
 	}
 
 	public class ParticleSystem : Component
@@ -121,10 +92,9 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f;
 		public float farClipPlane = 1000f;
-		/// Distance of the near plane, where viewport rays start.
-		const float NEAR = 0.3f;
+		/// Field of view in degrees, and distance of the near plane, where viewport rays start.
+		const float FIELD_OF_VIEW = 60f, NEAR = 0.3f;
 		/// The last frame this camera finished, after its image effects.
 		public RenderTexture image;
 
@@ -137,12 +107,10 @@ namespace UnityEngine
 			}
 		}
 
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
-
 		public Ray ViewportPointToRay(Vector3 position)
 		{
-			float tan = Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			Vector3 local = new Vector3((position.x * 2f - 1f) * tan * aspect, (position.y * 2f - 1f) * tan, 1f);
+			float tan = (float)Math.Tan(FIELD_OF_VIEW * 0.5f * Mathf.Deg2Rad);
+			Vector3 local = new Vector3((position.x * 2f - 1f) * tan * ((float)Screen.width / Screen.height), (position.y * 2f - 1f) * tan, 1f);
 			Vector3 dir = transform.TransformDirection(local);
 			return new Ray(transform.position + dir * NEAR, dir);
 		}
