@@ -58,7 +58,7 @@ namespace UnityEngine
 			source.clip = clip;
 			source.volume = volume;
 			source.Play();
-			Destroy(go, clip == null ? 0f : clip.length);
+			World.Destroy(go, clip == null ? 0f : clip.length);
 		}
 	}
 

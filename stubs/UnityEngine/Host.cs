@@ -63,21 +63,19 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time, deltaTime, unscaledDeltaTime;
+		public static float time, deltaTime;
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
-		public static int frameCount;
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledDeltaTime = 0f;
+			time = deltaTime = 0f;
 			fixedDeltaTime = 0.02f;
 			timeScale = 1f;
-			frameCount = 0;
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, LinuxPlayer }
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, LinuxPlayer }
 
 	public static class Application
 	{
@@ -94,7 +92,7 @@ namespace UnityEngine
 		public static bool lockCursor;
 	}
 
-	public enum KeyCode { None, Space, LeftControl, Escape, Return, A, D, S, W }
+	public enum KeyCode { Space, LeftControl, Escape, Return }
 
 	/// The devices, set by the host: held values stay until changed, a press counts as "Down" for
 	/// the one frame that follows it.
@@ -227,7 +225,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+	public enum ScaleMode { StretchToFill }
 
 	/// Keeps what was drawn in the current frame, so it can be read.
 	public static class GUI

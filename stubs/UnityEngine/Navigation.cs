@@ -11,14 +11,12 @@ namespace UnityEngine
 
 	public class NavMeshPath
 	{
-		public Vector3[] corners = new Vector3[0];
 		public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
+		internal Vector3 mEnd;
 	}
 
 	public static class NavMesh
 	{
-		public const int AllAreas = -1;
-
 		const float STEP = 0.5f, LIFT = 0.1f, AGENT_RADIUS = 0.5f;
 
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
@@ -33,7 +31,7 @@ namespace UnityEngine
 			float share = blocked ? hit.distance / line.magnitude - AGENT_RADIUS / flat.magnitude : 1f;
 			if (!blocked && Mathf.Abs(line.y) <= STEP) path.status = NavMeshPathStatus.PathComplete;
 			else path.status = share > 0f ? NavMeshPathStatus.PathPartial : NavMeshPathStatus.PathInvalid;
-			path.corners = share > 0f ? new Vector3[] { sourcePosition, sourcePosition + line * share } : new Vector3[0];
+			path.mEnd = sourcePosition + line * share;
 			return share > 0f;
 		}
 	}
@@ -54,8 +52,8 @@ namespace UnityEngine
 		public bool SetDestination(Vector3 target)
 		{
 			mPath = new NavMeshPath();
-			mHasPath = NavMesh.CalculatePath(transform.position, target, NavMesh.AllAreas, mPath);
-			if (mHasPath) mDestination = mPath.corners[mPath.corners.Length - 1];
+			mHasPath = NavMesh.CalculatePath(transform.position, target, -1, mPath);
+			if (mHasPath) mDestination = mPath.mEnd;
 			mStopped = false;
 			return mHasPath;
 		}

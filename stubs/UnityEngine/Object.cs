@@ -31,7 +31,6 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public static void Destroy(Object obj) { World.Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { World.Destroy(obj, t); }
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component).gameObject;
@@ -61,13 +60,11 @@ namespace UnityEngine
 			foreach (Type t in components) AddComponent(t);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return (Transform)mComponents[0]; } }
 		public bool activeInHierarchy
 		{
 			get { return mActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public void SetActive(bool value)
 		{
 			if (mActive == value) return;
@@ -77,7 +74,7 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type type)
+		Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
@@ -91,14 +88,9 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(Type type)
+		Component GetComponent(Type type)
 		{
 			foreach (Component c in mComponents) if (c && type.IsInstanceOfType(c)) return c;
-			return null;
-		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in mComponents) if (c && c.GetType().Name == type) return c;
 			return null;
 		}
 		public T GetComponentInChildren<T>()
@@ -106,18 +98,17 @@ namespace UnityEngine
 			T[] all = GetComponentsInChildren<T>();
 			return all.Length > 0 ? all[0] : default(T);
 		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		public T[] GetComponentsInChildren<T>()
 		{
 			List<T> found = new List<T>();
-			Collect(found, includeInactive);
+			Collect(found);
 			return found.ToArray();
 		}
-		void Collect<T>(List<T> found, bool includeInactive)
+		void Collect<T>(List<T> found)
 		{
-			if (!includeInactive && !activeInHierarchy) return;
+			if (!activeInHierarchy) return;
 			foreach (Component c in mComponents) if (c && c is T) found.Add((T)(object)c);
-			foreach (Transform child in transform.mChildren) child.gameObject.Collect(found, includeInactive);
+			foreach (Transform child in transform.mChildren) child.gameObject.Collect(found);
 		}
 
 		public void SendMessage(string methodName) { World.SendMessage(this, methodName, null, false); }
@@ -132,7 +123,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
@@ -145,10 +135,13 @@ namespace UnityEngine
 		public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
 		public GameObject gameObject { get { return mGameObject; } }
 		public Transform transform { get { return mGameObject.transform; } }
-		public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
 
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in mGameObject.mComponents) if (c && c.GetType().Name == type) return c;
+			return null;
+		}
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
 		public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
@@ -157,7 +150,7 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return mGameObject.rigidbody; } }
 		public Collider collider { get { return mGameObject.collider; } }
 		public AudioSource audio { get { return mGameObject.audio; } }
-		public Animation animation { get { return mGameObject.animation; } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Light light { get { return mGameObject.light; } }
 		public Renderer renderer { get { return mGameObject.renderer; } }
 		public Camera camera { get { return mGameObject.camera; } }
@@ -177,7 +170,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine); }
 	}
 
-	public class Coroutine : YieldInstruction
+	public class Coroutine
 	{
 		internal MonoBehaviour mOwner;
 		internal Stack<IEnumerator> mStack = new Stack<IEnumerator>();
@@ -187,15 +180,13 @@ namespace UnityEngine
 		internal bool mDone;
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float mSeconds;
 		public WaitForSeconds(float seconds) { mSeconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
@@ -206,7 +197,6 @@ namespace UnityEngine
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	public sealed class HideInInspector : Attribute { }
-	public sealed class SerializeField : Attribute { }
 
 	public class Transform : Component
 	{
@@ -280,7 +270,6 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulerAngles) { mLocalRotation = mLocalRotation * Quaternion.Euler(eulerAngles); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 d = worldPosition - position;

@@ -102,7 +102,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (Camera cam in World.All<Camera>()) if (cam.enabled && cam.tag == "MainCamera") return cam;
+				foreach (Camera cam in World.All<Camera>()) if (cam.enabled && cam.gameObject.tag == "MainCamera") return cam;
 				return null;
 			}
 		}

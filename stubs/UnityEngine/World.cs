@@ -19,6 +19,7 @@ namespace UnityEngine
 		static int mDeferAwake;
 		static bool mInFrame;
 		static int mPendingLevel = -1;
+		static int mFrameCount;
 		static float mFixedAccum;
 
 		internal static void Reset()
@@ -32,6 +33,7 @@ namespace UnityEngine
 			mDeferAwake = 0;
 			mInFrame = false;
 			mPendingLevel = -1;
+			mFrameCount = 0;
 			mFixedAccum = 0f;
 		}
 
@@ -195,7 +197,7 @@ namespace UnityEngine
 				object current = top.Current;
 				if (current is IEnumerator) { co.mStack.Push((IEnumerator)current); continue; }
 				co.mWait = current;
-				co.mWaitFrame = Time.frameCount;
+				co.mWaitFrame = mFrameCount;
 				WaitForSeconds wait = current as WaitForSeconds;
 				if (wait != null) co.mResumeAt = Time.time + wait.mSeconds;
 				return;
@@ -213,9 +215,9 @@ namespace UnityEngine
 				bool resume;
 				if (wait is WaitForEndOfFrame) resume = endOfFrame;
 				else if (endOfFrame) resume = false;
-				else if (wait is WaitForSeconds) resume = Time.time >= co.mResumeAt && Time.frameCount > co.mWaitFrame;
+				else if (wait is WaitForSeconds) resume = Time.time >= co.mResumeAt && mFrameCount > co.mWaitFrame;
 				else if (wait is Coroutine) resume = ((Coroutine)wait).mDone;
-				else resume = Time.frameCount > co.mWaitFrame;
+				else resume = mFrameCount > co.mWaitFrame;
 				if (resume) Advance(co);
 			}
 			mCoroutines.RemoveAll(co => co.mDone);
@@ -311,7 +313,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
-					if (!builtIn && !f.IsPublic && f.GetCustomAttribute(typeof(SerializeField)) == null) continue;
+					if (!builtIn && !f.IsPublic) continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 			}
@@ -367,8 +369,7 @@ namespace UnityEngine
 		internal static void Frame(float dt)
 		{
 			mInFrame = true;
-			Time.frameCount++;
-			Time.unscaledDeltaTime = dt;
+			mFrameCount++;
 			mFixedAccum += dt * Time.timeScale;
 			while (mFixedAccum >= Time.fixedDeltaTime - 1e-6f)
 			{
