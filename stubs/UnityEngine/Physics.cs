@@ -11,18 +11,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse, VelocityChange }
 
 	[Flags]
 	public enum RigidbodyConstraints
 	{
 		None = 0,
-		FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
 		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126,
+		FreezeRotation = 112,
 	}
-
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
 	public struct RaycastHit
 	{
@@ -30,26 +27,18 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public class Collision
 	{
 		public Collider collider;
-		public Rigidbody rigidbody;
 		public Vector3 relativeVelocity;
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public class ControllerColliderHit
 	{
-		public CharacterController controller;
 		public Collider collider;
-		public Vector3 point, normal, moveDirection;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public class Mesh : Object
@@ -90,16 +79,14 @@ namespace UnityEngine
 			return false;
 		}
 
-		internal Shape Capsule(Vector3 center, float radius, float height, int direction)
+		/// A capsule along the transform's y axis.
+		internal Shape Capsule(Vector3 center, float radius, float height)
 		{
 			Vector3 scale = transform.lossyScale;
-			Vector3 axis = direction == 0 ? Vector3.right : direction == 2 ? Vector3.forward : Vector3.up;
-			float along = Math.Abs(scale[direction]);
-			float across = Math.Max(Math.Abs(scale[(direction + 1) % 3]), Math.Abs(scale[(direction + 2) % 3]));
-			float r = radius * across;
-			float h = Math.Max(0f, height * 0.5f * along - r);
+			float r = radius * Math.Max(Math.Abs(scale.z), Math.Abs(scale.x));
+			float h = Math.Max(0f, height * 0.5f * Math.Abs(scale.y) - r);
 			Vector3 c = transform.TransformPoint(center);
-			Vector3 a = transform.rotation * axis * h;
+			Vector3 a = transform.rotation * Vector3.up * h;
 			return Shape.Segment(c - a, c + a, r);
 		}
 	}
@@ -136,12 +123,10 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		/// The axis of the capsule: 0 x, 1 y, 2 z.
-		public int direction = 1;
 
 		internal override bool GetShape(out Shape shape)
 		{
-			shape = Capsule(center, radius, height, direction);
+			shape = Capsule(center, radius, height);
 			return true;
 		}
 	}
@@ -161,24 +146,19 @@ namespace UnityEngine
 		}
 	}
 
-	/// An upright capsule moved only by Move, which slides it along the solids it meets.
+	/// An upright capsule (radius 0.5, height 2, centred on its transform) moved only by Move,
+	/// which slides it along the solids it meets.
 	public class CharacterController : Collider
 	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		public float height = 2f;
 		public bool isGrounded;
 
 		internal override bool GetShape(out Shape shape)
 		{
-			shape = Capsule(center, radius, height, 1);
+			shape = Capsule(Vector3.zero, 0.5f, 2f);
 			return true;
 		}
 
-		public CollisionFlags Move(Vector3 motion)
-		{
-			return Physics.MoveController(this, motion);
-		}
+		public void Move(Vector3 motion) { Physics.MoveController(this, motion); }
 	}
 
 	public class Rigidbody : Component
@@ -204,7 +184,6 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (mode == ForceMode.Force) mAcceleration += force / mass;
-			else if (mode == ForceMode.Acceleration) mAcceleration += force;
 			else if (mode == ForceMode.Impulse) mVelocityChange += force / mass;
 			else mVelocityChange += force;
 			if (force != Vector3.zero) mPushed = true;
@@ -226,15 +205,6 @@ namespace UnityEngine
 		public Vector3 GetPointVelocity(Vector3 worldPoint)
 		{
 			return velocity + Vector3.Cross(angularVelocity, worldPoint - transform.position);
-		}
-
-		/// Frozen position axes keep their value.
-		internal Vector3 Free(Vector3 v)
-		{
-			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
-			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
-			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
-			return v;
 		}
 
 		/// Moves, forces and integration of one step.
@@ -265,7 +235,6 @@ namespace UnityEngine
 				{
 					if (useGravity) velocity += Physics.gravity * dt;
 					velocity += mAcceleration * dt + mVelocityChange;
-					velocity = Free(velocity);
 					if (mMovePosition.HasValue) transform.position = mMovePosition.Value;
 					else transform.position += velocity * dt;
 					if (mMoveRotation.HasValue) transform.rotation = mMoveRotation.Value;
@@ -307,6 +276,8 @@ namespace UnityEngine
 		const float SKIN = 0.01f;
 		/// Friction of the default material, for every contact.
 		const float FRICTION = 0.6f;
+		/// A character controller's longest move between contact passes: half its radius.
+		const float CONTROLLER_STEP = 0.25f;
 
 		static readonly bool[,] mIgnoredLayers = new bool[32, 32];
 		static readonly HashSet<long> mIgnoredPairs = new HashSet<long>();
@@ -500,8 +471,8 @@ namespace UnityEngine
 								Vector3 relative = (bi ? before[i] : Vector3.zero) - (bj ? before[j] : Vector3.zero);
 								entered.Add(new Collision[]
 								{
-									new Collision { collider = cj, rigidbody = bj, relativeVelocity = relative },
-									new Collision { collider = ci, rigidbody = bi, relativeVelocity = -relative },
+									new Collision { collider = cj, relativeVelocity = relative },
+									new Collision { collider = ci, relativeVelocity = -relative },
 								});
 							}
 						}
@@ -517,8 +488,8 @@ namespace UnityEngine
 						Vector3 slide = vi - vj - n * into;
 						float slip = slide.magnitude;
 						Vector3 stop = slip > 1e-6f ? slide * (Math.Min(slip, FRICTION * -into) / slip) : Vector3.zero;
-						if (di) bi.velocity = bi.Free(bi.velocity - (n * into + stop) * (wi / (wi + wj)));
-						if (dj) bj.velocity = bj.Free(bj.velocity + (n * into + stop) * (wj / (wi + wj)));
+						if (di) bi.velocity -= (n * into + stop) * (wi / (wi + wj));
+						if (dj) bj.velocity += (n * into + stop) * (wj / (wi + wj));
 					}
 				}
 			}
@@ -533,7 +504,6 @@ namespace UnityEngine
 		static void Push(Rigidbody body, Vector3 offset)
 		{
 			if (!body || !body.Dynamic) return;
-			offset = body.Free(offset);
 			if (offset.sqrMagnitude < 1e-12f) return;
 			body.transform.position += offset;
 			if (body.IsSleeping() && offset.sqrMagnitude > 1e-8f) body.WakeUp();
@@ -593,14 +563,14 @@ namespace UnityEngine
 		}
 
 		/// Moves a character controller, sliding it along the solids it meets.
-		internal static CollisionFlags MoveController(CharacterController controller, Vector3 motion)
+		internal static void MoveController(CharacterController controller, Vector3 motion)
 		{
 			Transform tf = controller.transform;
-			CollisionFlags flags = CollisionFlags.None;
-			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
+			bool grounded = false;
+			List<Collider> hits = new List<Collider>();
 			List<KeyValuePair<Collider, Shape>> all = Colliders(false);
 			all.RemoveAll(p => p.Key.gameObject == controller.gameObject || Ignored(p.Key, controller));
-			int steps = Math.Clamp((int)Math.Ceiling(motion.magnitude / Math.Max(controller.radius * 0.5f, 0.01f)), 1, 50);
+			int steps = Math.Clamp((int)Math.Ceiling(motion.magnitude / CONTROLLER_STEP), 1, 50);
 			for (int s = 0; s < steps; s++)
 			{
 				tf.position += motion / steps;
@@ -615,19 +585,16 @@ namespace UnityEngine
 						float depth = mine.Overlap(theirs, out n);
 						if (depth <= 0f) continue;
 						tf.position += n * depth;
-						flags |= n.y > 0.7f ? CollisionFlags.Below : n.y < -0.7f ? CollisionFlags.Above : CollisionFlags.Sides;
-						if (hits.Exists(h => h.collider == other.Key)) continue;
-						hits.Add(new ControllerColliderHit
-						{
-							controller = controller, collider = other.Key, normal = n, moveDirection = motion.normalized,
-							point = theirs.ClosestPoint(tf.position + controller.center),
-						});
+						if (n.y > 0.7f) grounded = true;
+						if (!hits.Contains(other.Key)) hits.Add(other.Key);
 					}
 				}
 			}
-			controller.isGrounded = (flags & CollisionFlags.Below) != 0;
-			foreach (ControllerColliderHit hit in hits) World.Message(controller.gameObject, "OnControllerColliderHit", hit, true);
-			return flags;
+			controller.isGrounded = grounded;
+			foreach (Collider hit in hits)
+			{
+				World.Message(controller.gameObject, "OnControllerColliderHit", new ControllerColliderHit { collider = hit }, true);
+			}
 		}
 	}
 }
