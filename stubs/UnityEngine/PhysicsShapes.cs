@@ -53,10 +53,9 @@ namespace UnityEngine
 					}
 					return new Bounds(center, e * 2f);
 				}
-				Bounds bounds = new Bounds(a, Vector3.zero);
-				bounds.Encapsulate(b);
-				bounds.extents += Vector3.one * radius;
-				return bounds;
+				Vector3 d = b - a;
+				Vector3 extents = new Vector3(Math.Abs(d.x), Math.Abs(d.y), Math.Abs(d.z)) * 0.5f + Vector3.one * radius;
+				return new Bounds { center = (a + b) * 0.5f, extents = extents };
 			}
 		}
 
