@@ -50,14 +50,20 @@ public class PhysicsJobsTests : TestBase
 		return Time.time - start;
 	}
 
-	static Light Lamp()
+	/// A zone at z 5 that switches a lamp on half a second after the player enters, and off
+	/// half a second after he leaves.
+	static Trigger_Activator LampZone()
 	{
 		GameObject lamp = Rigs.Box("Lamp", new Vector3(20f, 5f, 20f), Vector3.one);
 		lamp.AddComponent<Light>();
 		Light_Controller controller = lamp.AddComponent<Light_Controller>();
 		controller.on = false;
 		controller.proximityDetect = false;
-		return lamp.light;
+		Trigger_Activator activator = Zone("Zone", new Vector3(0f, 1f, 5f), new Vector3(3f, 2f, 3f)).AddComponent<Trigger_Activator>();
+		activator.activates = new[] { lamp };
+		activator.deactivate = true;
+		activator.delay = 0.5f;
+		return activator;
 	}
 
 	[Fact]
@@ -70,11 +76,7 @@ public class PhysicsJobsTests : TestBase
 			Floor(new Vector3(0f, -0.5f, 0f), new Vector3(10f, 1f, 40f));
 			Rigs.Player(Vector3.zero);
 			Rigs.Managers();
-			lamp = Lamp();
-			Trigger_Activator activator = Zone("Zone", new Vector3(0f, 1f, 5f), new Vector3(3f, 2f, 3f)).AddComponent<Trigger_Activator>();
-			activator.activates = new[] { lamp.gameObject };
-			activator.deactivate = true;
-			activator.delay = 0.5f;
+			lamp = LampZone().activates[0].light;
 			reverb = Zone("Echo", new Vector3(0f, 1f, 12f), new Vector3(3f, 2f, 3f)).AddComponent<AudioReverbZone>();
 			reverb.gameObject.AddComponent<Reverb_Trigger>();
 		});
@@ -108,12 +110,10 @@ public class PhysicsJobsTests : TestBase
 			Floor(new Vector3(0f, -0.5f, 0f), new Vector3(10f, 1f, 20f));
 			Rigs.Player(Vector3.zero);
 			Rigs.Managers();
-			lamp = Lamp();
-			zone = Zone("Zone", new Vector3(0f, 1f, 5f), new Vector3(3f, 2f, 3f));
-			Trigger_Activator activator = zone.AddComponent<Trigger_Activator>();
-			activator.activates = new[] { lamp.gameObject };
-			activator.oneShot = activator.deactivate = true;
-			activator.delay = 0.5f;
+			Trigger_Activator activator = LampZone();
+			activator.oneShot = true;
+			lamp = activator.activates[0].light;
+			zone = activator.gameObject;
 		});
 		Host.Run(0.5f);
 		Transform player = Player.Instance.transform;
