@@ -24,9 +24,10 @@ public class ActionTransform
 				Up = transform.up;
 				Rotation = transform.rotation;
 
-				// With no parent, Parent keeps its previous value rather than being cleared.
 				if (transform.parent) {
 						Parent = transform.parent.gameObject;
+				} else {
+						Parent = null;
 				}
 		}
 

@@ -32,11 +32,13 @@ public class Bear : MonoBehaviour
 
     public void FixedUpdate()
     {
-        // Turns toward AttachObj's right axis at no more than 360 degrees per second. AttachObj is
-        // used here without a null check.
-        Quaternion quat = Quaternion.LookRotation(AttachObj.transform.right);
-        transform.rotation = Quaternion.RotateTowards(transform.rotation,
-            quat, Time.deltaTime * 360);
+        // Turns toward AttachObj's right axis at no more than 360 degrees per second.
+        if (AttachObj)
+        {
+            Quaternion quat = Quaternion.LookRotation(AttachObj.transform.right);
+            transform.rotation = Quaternion.RotateTowards(transform.rotation,
+                quat, Time.deltaTime * 360);
+        }
     }
 
     /// <summary>

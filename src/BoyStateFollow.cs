@@ -124,7 +124,7 @@ public class BoyStateFollow : BoyStateMotion
         }
         else
         {
-            mAnimIdle = BoyAnim.Idle.Teddy;
+            mAnimIdle = BoyAnim.Idle.None;
         }
     }
 

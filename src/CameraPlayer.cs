@@ -292,9 +292,8 @@ public class CameraPlayer : MonoBehaviour
 			return true;
 		}
 		
-		// Only positive next-state hashes are checked. Zero means there is no next state, and
-		// negative hashes are skipped too.
-		if(Player.NextAnimState.nameHash > 0 && UseAnchorOffsets(Player.NextAnimState.nameHash))
+		// Zero means there is no next state.
+		if(Player.NextAnimState.nameHash != 0 && UseAnchorOffsets(Player.NextAnimState.nameHash))
 		{
 			return true;
 		}

@@ -31,11 +31,11 @@ public class CameraShake : MonoBehaviour
 			// Shake
 			locRot = cam.rotation;
 			// The offsets go straight onto the raw quaternion components and scale with mag times
-			// the current intensity.
+			// the current intensity; the result is normalized so it stays a rotation.
 			locRot.x += Random.Range(-mag * shakeInt,mag * shakeInt);
 			locRot.y += Random.Range(-mag * shakeInt,mag * shakeInt);
 			locRot.z += Random.Range(-mag * shakeInt,mag * shakeInt);
-			cam.rotation = locRot;
+			cam.rotation = locRot.normalized;
 		}
 	}
 }

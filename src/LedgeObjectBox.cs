@@ -7,6 +7,7 @@ using UnityEngine;
 public class LedgeObjectBox : LedgeObject
 {
 	protected Vector3		mColliderSize = Vector3.zero;
+	protected Vector3		mColliderCenter = Vector3.zero;
 	protected MeshCollider	mMeshCollider;
 	protected BoxCollider	mBoxCollider;
 
@@ -58,12 +59,14 @@ public class LedgeObjectBox : LedgeObject
 		{
 			mMeshCollider = GetComponent<MeshCollider>();
 			mColliderSize = mMeshCollider.sharedMesh.bounds.size;
+			mColliderCenter = mMeshCollider.sharedMesh.bounds.center;
 		}
 		else if (collider is BoxCollider == true &&
 		         mBoxCollider == null)
 		{
 			mBoxCollider = GetComponent<BoxCollider>();
 			mColliderSize = mBoxCollider.size;
+			mColliderCenter = mBoxCollider.center;
 		}
 
 		//Make edge index 0
@@ -80,9 +83,9 @@ public class LedgeObjectBox : LedgeObject
 		to.y = mColliderSize.y * 0.5f;
 		to.z = -mColliderSize.z * 0.5f;
 
-		//local -> world
-		from = transform.TransformPoint(from);
-		to   = transform.TransformPoint(to);
+		//local -> world, around the collider's center
+		from = transform.TransformPoint(from + mColliderCenter);
+		to   = transform.TransformPoint(to + mColliderCenter);
 		CreateEdgeInfo(0, from, to, CheckBack);
 
 		//Make edge index 1
@@ -94,8 +97,8 @@ public class LedgeObjectBox : LedgeObject
 		to.y = mColliderSize.y * 0.5f;
 		to.z = mColliderSize.z * 0.5f;
 
-		from = transform.TransformPoint(from);
-		to   = transform.TransformPoint(to);
+		from = transform.TransformPoint(from + mColliderCenter);
+		to   = transform.TransformPoint(to + mColliderCenter);
 		CreateEdgeInfo(1, from, to, CheckRight);
 
 		//Make edge index 2
@@ -107,8 +110,8 @@ public class LedgeObjectBox : LedgeObject
 		to.y = mColliderSize.y * 0.5f;
 		to.z = mColliderSize.z * 0.5f;
 
-		from = transform.TransformPoint(from);
-		to   = transform.TransformPoint(to);
+		from = transform.TransformPoint(from + mColliderCenter);
+		to   = transform.TransformPoint(to + mColliderCenter);
 		CreateEdgeInfo(2, from, to, CheckForward);
 
 		//Make edge index 3
@@ -120,8 +123,8 @@ public class LedgeObjectBox : LedgeObject
 		to.y = mColliderSize.y * 0.5f;
 		to.z = -mColliderSize.z * 0.5f;
 
-		from = transform.TransformPoint(from);
-		to   = transform.TransformPoint(to);
+		from = transform.TransformPoint(from + mColliderCenter);
+		to   = transform.TransformPoint(to + mColliderCenter);
 		CreateEdgeInfo(3, from, to, CheckLeft);
 	}
 }

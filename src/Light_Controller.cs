@@ -25,6 +25,9 @@ public class Light_Controller : MonoBehaviour
 		// The inspector intensity is the target brightness, read before Start or Deactivate sets
 		// it to zero.
 		maxBright = light.intensity;
+		// The light is off until Activate warms it up, so a light enabled in the inspector with
+		// on set still runs its warm-up.
+		light.enabled = false;
 	}
 	
 	void Start()
@@ -56,6 +59,7 @@ public class Light_Controller : MonoBehaviour
 	{
 		light.enabled = false;
 		light.intensity = 0;
+		on = false;
 	}
 	
 	IEnumerator LightOn()

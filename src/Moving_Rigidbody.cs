@@ -83,7 +83,9 @@ public class Moving_Rigidbody : MonoBehaviour
 					next = 0;
 				}
 				paused = true;
-				AudioSource.PlayClipAtPoint(stopSFX, rBody.position);
+				if (stopSFX != null) {
+					AudioSource.PlayClipAtPoint(stopSFX, rBody.position);
+				}
 				CameraShake.shakeInt = 0.01f;
 			}
 			yield return null;
@@ -112,7 +114,9 @@ public class Moving_Rigidbody : MonoBehaviour
 				audio.Pause();
 				int i;
 				for (i = 0; i < switches.Length; i++) {
-					switches[i].SendMessage("MoveDone", next);
+					if (switches[i] != null) {
+						switches[i].SendMessage("MoveDone", next);
+					}
 				}
 				for (i = 0; i < activateOther.Length; i++) {
 					if (activateOther[i] != null && activateSteps[next] == true) {
@@ -126,7 +130,9 @@ public class Moving_Rigidbody : MonoBehaviour
 					next = 0;
 				}
 				paused = true;
-				AudioSource.PlayClipAtPoint(stopSFX, rBody.position);
+				if (stopSFX != null) {
+					AudioSource.PlayClipAtPoint(stopSFX, rBody.position);
+				}
 			}
 			yield return null;
 		}

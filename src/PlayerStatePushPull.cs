@@ -20,7 +20,7 @@ public class PlayerStatePushPull : PlayerStateMotion {
         // lock anything, so PlayerStatePushPull is the only one that locks here.
         mPlayer.MovableObject.PlayerLockEnter();
 
-        if (mPlayer.ClimbEnterSFX) {
+        if (mPlayer.CrouchSFX) {
             AudioSource.PlayClipAtPoint(mPlayer.CrouchSFX, mPlayer.transform.position);
         }
     }

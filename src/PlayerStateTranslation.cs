@@ -47,7 +47,7 @@ public class PlayerStateTranslation : PlayerState {
                     break;
 
                 case TweenType.EaseInOut:
-                    tweenT = Utils.TweenQuadEaseOut(mLerpTime, mLerpTimeMax, 0, 1);
+                    tweenT = Utils.TweenQuadEaseInOut(mLerpTime, mLerpTimeMax, 0, 1);
                     break;
             }
 
@@ -68,7 +68,8 @@ public class PlayerStateTranslation : PlayerState {
     }
     protected void Lerp(string lerpID, float time, Vector3 positionFrom, Vector3 positionTo, Quaternion rotationFrom, Quaternion rotationTo, TweenType tweenType = TweenType.EaseInOut) {
         mLerpID = lerpID;
-        mLerpTime = 0;
+        // Just below zero, so even a zero duration runs one frame and fires the finish callback.
+        mLerpTime = -float.Epsilon;
         mLerpTimeMax = time;
         mPositionFrom = positionFrom;
         mPositionTo = positionTo;

@@ -91,7 +91,9 @@ public class Player_M : MonoBehaviour
 			audio.pitch = 0.25f + audio.volume;
 			
 			
-			if (controller.isGrounded == true) {
+			// A jump still rising counts as off the ground, even before a physics step has moved
+			// the controller.
+			if (controller.isGrounded == true && (canJump == true || moveDir.y <= 0)) {
 				falling = false;
 				if (audio.clip != footstepSFX) {
 					audio.clip = footstepSFX;
@@ -118,7 +120,7 @@ public class Player_M : MonoBehaviour
 					moveDir = lookDir * speed;
 					// touchDist is a squared distance, so 1 is one unit and 1.5 is about 1.22
 					// units.
-					if (lookingAt.rigidbody && !lookingAt.rigidbody.isKinematic && touchDist < 1 && pushBody == null) {
+					if (lookingAt && lookingAt.rigidbody && !lookingAt.rigidbody.isKinematic && touchDist < 1 && pushBody == null) {
 						// Grabbing a body halves maxSpeed; letting go of the right button doubles
 						// it back.
 						maxSpeed *= 0.5f;
@@ -144,7 +146,7 @@ public class Player_M : MonoBehaviour
 							speed = Mathf.Lerp(speed, -maxSpeed * 0.5f, Time.deltaTime * 2);
 						}
 						moveDir = lookDir * speed;
-						if (lookingAt.rigidbody && !lookingAt.rigidbody.isKinematic && touchDist < 1.5f && pushBody == null) {
+						if (lookingAt && lookingAt.rigidbody && !lookingAt.rigidbody.isKinematic && touchDist < 1.5f && pushBody == null) {
 							maxSpeed *= 0.5f;
 							force = 10;
 							pushBody = lookingAt.rigidbody;
@@ -225,8 +227,9 @@ public class Player_M : MonoBehaviour
 				lookingAt = hit.transform;
 				touchDist = (hit.point - tfm.position).sqrMagnitude;
 			} else {
-				// On a miss, hit.point is set to a point along the ray at the far clip distance so
-				// the camera still turns toward the cursor.
+				// On a miss, nothing is looked at, and hit.point is set to a point along the ray at
+				// the far clip distance so the camera still turns toward the cursor.
+				lookingAt = null;
 				hit.point = ray.GetPoint(raycastDist);
 			}
 			if (mouseOld != mouseVector) {

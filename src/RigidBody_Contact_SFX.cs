@@ -30,8 +30,8 @@ public class RigidBody_Contact_SFX : MonoBehaviour
 				i = Random.Range(0, hitSFX.Length);
 				AudioSource.PlayClipAtPoint(hitSFX[i], transform.position, vol);
 				yield return new WaitForSeconds(hitSFX[i].length * 0.5f);
+				isPlaying = false;
 			}
-			isPlaying = false;
 		}
 	}
 

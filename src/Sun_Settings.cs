@@ -75,7 +75,7 @@ public class Sun_Settings : MonoBehaviour
 			RenderSettings.fogColor = RenderSettings.ambientLight;
 			yield return null;
 		}
-		daylight = !daylight;
+		daylight = sunEnabled;
 		Debug.Log("Daylight set " + daylight);
 	}
 }

@@ -33,7 +33,7 @@ public class Trigger_Activator : MonoBehaviour
 			if (oneShot == true)
 			{
 				// A one-shot trigger disables its own collider; a later Activate message turns it
-				// back on.
+				// back on and makes it ready.
 				collider.enabled = false;
 			}
 
@@ -83,6 +83,8 @@ public class Trigger_Activator : MonoBehaviour
 	void Activate()
 	{
 		collider.enabled = true;
+		// A disabled collider gets no exit, so the one-shot is made ready here.
+		ready = true;
 	}
 
 	void OnDrawGizmos()

@@ -120,10 +120,13 @@ namespace UnityEngine
 		static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-		Quaternion Normalized()
+		public Quaternion normalized
 		{
-			float m = (float)Math.Sqrt(Dot(this, this));
-			return m < 1e-9f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
+			get
+			{
+				float m = (float)Math.Sqrt(Dot(this, this));
+				return m < 1e-9f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
+			}
 		}
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -206,7 +209,7 @@ namespace UnityEngine
 				float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
 				q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
 			}
-			return q.Normalized();
+			return q.normalized;
 		}
 
 		public static float Angle(Quaternion a, Quaternion b)
@@ -224,13 +227,13 @@ namespace UnityEngine
 			float th = (float)Math.Acos(d);
 			float sa = (float)Math.Sin((1f - t) * th) / (float)Math.Sin(th);
 			float sb = (float)Math.Sin(t * th) / (float)Math.Sin(th);
-			return new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb).Normalized();
+			return new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb).normalized;
 		}
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
 		{
 			t = Mathf.Clamp01(t);
 			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).Normalized();
+			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
 		}
 		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees)
 		{
