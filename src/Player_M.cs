@@ -101,8 +101,8 @@ public class Player_M : MonoBehaviour
 				}
 				if (canJump == false) {
 					canJump = true;
-					// Landing flips canJump back; an upward moveDir here means a jump left the
-					// ground, otherwise it was a fall.
+					// Landing flips canJump back. A jump still rising skips this branch (see
+					// above), so moveDir is not upward here and the land sound plays.
 					if (moveDir.y > 0) {
 						AudioSource.PlayClipAtPoint(jumpSFX, tfm.position);
 					} else {

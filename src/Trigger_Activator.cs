@@ -26,7 +26,8 @@ public class Trigger_Activator : MonoBehaviour
 
 	IEnumerator OnTriggerEnter(Collider other)
 	{
-		// ready blocks re-triggering until the player has left and delay has passed.
+		// ready blocks re-triggering until the player has left and delay has passed, or an
+		// Activate message has come.
 		if (ready && other == playerCollider)
 		{
 			ready = false;

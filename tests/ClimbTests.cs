@@ -212,11 +212,15 @@ public class ClimbTests : TestBase
 	[Fact]
 	public void LedgeEdgesNearestAndPosOnEdge()
 	{
-		LedgeObjectBox high = null, low = null;
+		LedgeObjectBox high = null, low = null, based = null;
 		Load(() =>
 		{
 			high = BuildLedge();
 			low = Rigs.Box("Low", new Vector3(6f, 1f, 0f), new Vector3(2f, 2f, 2f)).AddComponent<LedgeObjectBox>();
+			// The same wall with its pivot at its base.
+			GameObject wall = Rigs.Box("Based", new Vector3(-6f, 0f, 3f), new Vector3(4f, 2.5f, 2f));
+			((BoxCollider)wall.collider).center = new Vector3(0f, 1.25f, 0f);
+			based = wall.AddComponent<LedgeObjectBox>();
 		});
 		Host.Frame();
 		Assert.All(high.EdgeInfos, e => Assert.True(e.Valid));
@@ -230,6 +234,7 @@ public class ClimbTests : TestBase
 		Near(new Vector3(2f, 0.34f, 3.2f), closest);
 		Near(new Vector3(-1.5f, 0.34f, 2f), high.FindPosOnEdge(high.EdgeInfos[0], new Vector3(-5f, 0f, 0f)));
 		Near(new Vector3(2f, 0.34f, 2.5f), high.FindPosOnEdge(edge, new Vector3(3f, 0f, -9f)));
+		Near(new Vector3(-6f, 0.34f, 2f), based.FindPosOnEdge(based.EdgeInfos[0], new Vector3(-6f, 0f, 0f)));
 	}
 
 	[Fact]

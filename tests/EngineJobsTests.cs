@@ -60,6 +60,8 @@ public class EngineJobsTests : TestBase
 		CameraShake.shakeInt = 0.05f;
 		Host.Frame();
 		Assert.True(Vector3.Angle(steady, cam.forward) > 1f);
+		// Still a rotation: the view is turned, not stretched.
+		Assert.Equal(1f, cam.forward.magnitude, 3);
 		Host.Run(1f);
 		Assert.InRange(CameraShake.shakeInt, 0.003f, 0.006f);
 		CameraShake.shakeInt = 0f;
@@ -103,6 +105,8 @@ public class EngineJobsTests : TestBase
 		Host.Run(6f);
 		Assert.Equal(2f, lamp.light.intensity, 1);
 		Assert.Equal(3f, next.light.intensity, 1);
+		// Old was warming up when it was switched off: its warm-up ended with it.
+		Assert.Equal(0f, old.light.intensity);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -110,18 +114,23 @@ public class EngineJobsTests : TestBase
 	public void LightWithEnergySaverFadesOutAfterThePlayerLeaves()
 	{
 		Player player = null;
-		Light_Controller lamp = null;
+		Light_Controller lamp = null, hall = null;
 		Load(() =>
 		{
 			player = Level(new Vector3(10f, 0f, 0f));
 			lamp = Lamp("Lamp", new Vector3(0f, 1.5f, 0f), 2f, false);
 			lamp.energySaver = true;
+			// On from the start, around the player.
+			hall = Lamp("Hall", new Vector3(10f, 1.5f, 0f), 2f, true);
+			hall.energySaver = true;
 		});
 		Host.Run(0.5f);
 		Assert.False(lamp.light.enabled);
+		Assert.True(hall.light.enabled);
 		player.transform.position = Vector3.zero;
 		Host.Run(3f);
 		Assert.True(lamp.light.enabled);
+		Assert.False(hall.light.enabled);
 		Assert.Equal(2f, lamp.light.intensity, 0);
 		player.transform.position = new Vector3(10f, 0f, 0f);
 		Host.Run(0.5f);

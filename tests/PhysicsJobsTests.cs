@@ -125,10 +125,16 @@ public class PhysicsJobsTests : TestBase
 		Assert.True(lamp.enabled && player.position.z < 6f);
 		Input.SetAxis("Move Y", 1f);
 		RunUntil(() => player.position.z > 8f, 5f);
+		Input.SetAxis("Move Y", 0f);
 		Host.Run(1f);
 		Assert.True(lamp.enabled && !zone.collider.enabled);
 		zone.SendMessage("Activate");
 		Assert.True(zone.collider.enabled);
+		// Activated again, it fires on the next entry and shuts itself once more.
+		Input.SetAxis("Move Y", -1f);
+		RunUntil(() => player.position.z < 5.5f, 5f);
+		Host.Frame();
+		Assert.False(zone.collider.enabled);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -178,6 +184,7 @@ public class PhysicsJobsTests : TestBase
 	{
 		Moving_Rigidbody rotator = null;
 		Rotate_Rigidbody spinner = null;
+		Receiver lever = null;
 		Load(() =>
 		{
 			GameObject door = Rigs.Box("Door", Vector3.zero, Vector3.one);
@@ -187,7 +194,8 @@ public class PhysicsJobsTests : TestBase
 			rotator.rotator = true;
 			rotator.wayPoint = new[] { new Vector3(0f, 90f, 0f) };
 			rotator.activateSteps = new[] { false };
-			rotator.switches = new GameObject[0];
+			lever = new GameObject("Lever").AddComponent<Receiver>();
+			rotator.switches = new[] { null, lever.gameObject };
 			rotator.activateOther = new GameObject[0];
 			GameObject wheel = Rigs.Box("Wheel", new Vector3(5f, 0f, 0f), Vector3.one);
 			wheel.AddComponent<Rigidbody>().isKinematic = true;
@@ -199,6 +207,8 @@ public class PhysicsJobsTests : TestBase
 		Host.Run(1.5f);
 		Assert.InRange(rotator.transform.eulerAngles.y, 88f, 92f);
 		Assert.True(rotator.paused);
+		// The empty switch slot is passed over.
+		Assert.Equal("MoveDone0 ", lever.log);
 		Assert.Empty(Host.Errors);
 	}
 

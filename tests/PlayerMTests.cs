@@ -169,12 +169,33 @@ public class PlayerMTests : TestBase
 		Host.Run(0.2f);
 		// touchDist 0.9 * 0.9 + 0.7 * 0.7 = 1.3: too far to push, near enough to pull.
 		Assert.InRange(p.touchDist, 1.25f, 1.35f);
+		// Pulling with the cursor on the sky takes hold of nothing.
+		Mouse(640f, 720f, false, true);
+		Host.Frame();
+		Assert.Null(p.lookingAt);
+		Assert.Null(p.pushBody);
 		Mouse(640f, 360f, true, false);
 		Host.Frame();
 		Assert.Null(p.pushBody);
 		Mouse(640f, 360f, false, true);
 		Host.Frame();
 		Assert.Same(crate.GetComponent<Rigidbody>(), p.pushBody);
+	}
+
+	[Fact]
+	public void WalksWithNothingEverUnderTheCursor()
+	{
+		Player_M p = null;
+		Load(() =>
+		{
+			Rigs.Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f));
+			p = MakePlayer(new Vector3(0f, 1f, 0f));
+		});
+		// The cursor on the sky from the start.
+		Mouse(640f, 720f, true, false);
+		Host.Run(0.5f);
+		Assert.True(p.speed > 1f);
+		Assert.Empty(Host.Errors);
 	}
 
 	/// Floor at 0 to z 5, a step of 0.5 down to z 9, then a drop of 2.5.
@@ -227,6 +248,26 @@ public class PlayerMTests : TestBase
 		Assert.True(p.moveDir.y <= 0f);
 		float top = 0f;
 		for (int i = 0; i < 30; i++)
+		{
+			Host.Frame();
+			top = Mathf.Max(top, p.transform.position.y);
+		}
+		Assert.True(top > 0.8f);
+	}
+
+	[Fact]
+	public void AJumpIsKeptTillAPhysicsStepLiftsIt()
+	{
+		Player_M p = Steps(new Vector3(0f, 0.5f, 8.7f));
+		// Four frames to a physics step.
+		Host.FrameTime = 0.005f;
+		Host.Frame();
+		for (int i = 0; i < 400 && p.canJump; i++) Host.Frame();
+		Assert.False(p.canJump);
+		// The button is let go at once: the jump goes on.
+		Mouse(640f, 120f, false, false);
+		float top = 0f;
+		for (int i = 0; i < 100; i++)
 		{
 			Host.Frame();
 			top = Mathf.Max(top, p.transform.position.y);
