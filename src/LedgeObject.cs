@@ -40,7 +40,7 @@ public class LedgeObject : MonoBehaviour
 		get {return mActionTransform;}
 	}
 
-	protected bool					mUpdateEddgeInfos;
+	protected bool					mUpdateEdgeInfos;
 	public EdgeInfo[] 				mEdgeInfos;
 
 	public bool HangOnly = false;
@@ -75,9 +75,9 @@ public class LedgeObject : MonoBehaviour
 	{
 		CheckForCreation();
 
-		if (mUpdateEddgeInfos == true)
+		if (mUpdateEdgeInfos == true)
 		{
-			mUpdateEddgeInfos = false;
+			mUpdateEdgeInfos = false;
 			CreateEdgeInfos();
 
 			if (Application.isPlaying == true)
@@ -87,7 +87,7 @@ public class LedgeObject : MonoBehaviour
 		}
 	}
 
-	// abstrable from OnDrawGizmos()
+	// abstractable from OnDrawGizmos()
 	protected virtual void OnDrawGizmos()
 	{
 		if (mEdgeInfos != null)
@@ -141,7 +141,7 @@ public class LedgeObject : MonoBehaviour
 		{
 			mLastPosition = transform.position;
 			mLastRot = transform.rotation;
-			mUpdateEddgeInfos = true;
+			mUpdateEdgeInfos = true;
 		}
 	}
 
@@ -404,7 +404,7 @@ public class LedgeObject : MonoBehaviour
 		}
 
 		//find current edge info
-		float shorestDistance = float.PositiveInfinity;
+		float shortestDistance = float.PositiveInfinity;
 		float distance;
 		Vector3 closestPoint;
 		int foundEdgeIndex = -1;
@@ -418,9 +418,9 @@ public class LedgeObject : MonoBehaviour
 				closestPoint = Utils.ClosestPointOnLine(currFrom, currTo, position);
 
 				distance = (closestPoint - position).sqrMagnitude;
-				if (distance < shorestDistance)
+				if (distance < shortestDistance)
 				{
-					shorestDistance = distance;
+					shortestDistance = distance;
 					foundEdgeIndex = i;
 					closest = closestPoint;
 				}

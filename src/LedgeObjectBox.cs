@@ -35,7 +35,7 @@ public class LedgeObjectBox : LedgeObject
 			mLastCheckForward = CheckForward;
 			mLastCheckLeft    = CheckLeft;
 			mLastCheckBack    = CheckBack;
-			mUpdateEddgeInfos = true;
+			mUpdateEdgeInfos = true;
 		}
 	}
 

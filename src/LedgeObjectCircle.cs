@@ -22,11 +22,11 @@ public class LedgeObjectCircle : LedgeObject
 		{
 			mLastRadius = Radius;
 			mLastSideCount = SideCount;
-			mUpdateEddgeInfos = true;
+			mUpdateEdgeInfos = true;
 		}
 	}
 
-	// Overriedings
+	// Overridings
 	protected override void CreateEdgeInfos()
 	{
 		if (collider == null)

@@ -77,8 +77,8 @@ public class PlayerStateLadderClimb : PlayerStateTranslation
 		
 		// Angle between the ladder facing and the camera, in degrees. Between 40 and 180 the climb
 		// animation mask is enabled.
-		float dot = Utils.AngleAroundAxis(ladderObject.transform.forward, mPlayer.CameraPlayer.transform.forward, Vector3.up);
-		if(dot > 40 && dot < 180){
+		float camAngle = Utils.AngleAroundAxis(ladderObject.transform.forward, mPlayer.CameraPlayer.transform.forward, Vector3.up);
+		if(camAngle > 40 && camAngle < 180){
 			mAnimLadderClimbMask = true;
 		}else{
 			mAnimLadderClimbMask = false;
@@ -87,7 +87,7 @@ public class PlayerStateLadderClimb : PlayerStateTranslation
 		if(mState == ClimbState.Idle){
 			Vector3 climbPosT = mClimbPosFrom;
 			
-			float dotDir = Utils.AngleAroundAxis(ladderObject.transform.forward, mPlayer.Direction, Vector3.up);
+			float dirAngle = Utils.AngleAroundAxis(ladderObject.transform.forward, mPlayer.Direction, Vector3.up);
 			
 			// Always true inside the Idle branch. Kept as a guard in case the branch condition
 			// widens.
@@ -98,7 +98,7 @@ public class PlayerStateLadderClimb : PlayerStateTranslation
 				// the ladder, asks for an exit.
 				if(ladderObject.IsOnLastStep(mClimbPosFrom)){
 					isOffEdge = true;
-				}else if(dotDir >= 60 || dotDir <= -60){
+				}else if(dirAngle >= 60 || dirAngle <= -60){
 					isOffEdge = true;
 				}
 				

@@ -91,18 +91,18 @@ public class PlayerStateMotion : PlayerState {
         }
         
         if (mPlayer.RayHitGround.collider && mPlayer.RayHitGround.collider.rigidbody) {
-            bool firstingHitPlatform = false;
+            bool firstHitOnPlatform = false;
             // A new instance ID means the player just stepped onto this rigidbody, so the camera
             // origin is set up once rather than updated.
             if (mPlatInstanceID != mPlayer.RayHitGround.collider.gameObject.GetInstanceID()) {
                 mPlatInstanceID = mPlayer.RayHitGround.collider.gameObject.GetInstanceID();
-                firstingHitPlatform = true;
+                firstHitOnPlatform = true;
             }
 
             Vector3 platDir = mPlayer.RayHitGround.collider.transform.rotation * Vector3.forward;
             platDir.y = 0;
             platDir.Normalize();
-            if (firstingHitPlatform) {
+            if (firstHitOnPlatform) {
                 mPlayer.CameraPlayer.SetupOriginDirForPlatform(platDir);
             }
             else {
