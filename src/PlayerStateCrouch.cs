@@ -127,7 +127,7 @@ public class PlayerStateCrouch : PlayerStateMotion
 	
 	public override int GetState()
 	{
-		return 3;
+		return (int)Player.State.Crouch;
 	}
 	
 	protected override float GetSpeedMax()

@@ -211,7 +211,7 @@ public class PlayerStateLadderClimb : PlayerStateTranslation
 	
 	public override int GetState()
 	{
-		return 4;
+		return (int)Player.State.LadderClimb;
 	}
 	
 	protected void FinishExit()

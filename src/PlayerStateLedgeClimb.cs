@@ -335,7 +335,7 @@ public class PlayerStateLedgeClimb : PlayerStateTranslation
 	
 	public override int GetState()
 	{
-		return 5;
+		return (int)Player.State.LedgeClimb;
 	}
 	
 	protected void FinishExit()

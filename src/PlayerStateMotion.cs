@@ -53,7 +53,7 @@ public class PlayerStateMotion : PlayerState {
         // Beyond 120 degrees either side of the camera the player counts as walking back, which
         // slows them and flips the mesh.
         float degDifRot = Utils.AngleAroundAxis(mPlayer.Direction, camDir, Vector3.up);
-        if (degDifRot > 120 || degDifRot < -120) {
+        if (degDifRot > BACK_ANGLE || degDifRot < -BACK_ANGLE) {
             mIsWalkingBack = true;
         }
         else {

@@ -112,7 +112,7 @@ public class PlayerStateMove : PlayerStateMotion {
     }
 
     public override int GetState() {
-        return 2;
+        return (int)Player.State.Move;
     }
     protected override float GetSpeedMax() {
         if (mPlayer.CanRun()) {

@@ -128,7 +128,7 @@ public class PlayerStatePushPull : PlayerStateMotion {
     }
 
     public override int GetState() {
-        return 7;
+        return (int)Player.State.PushPull;
     }
     protected override float GetSpeedMax() {
         return mPlayer.PushPullSpeedMax;

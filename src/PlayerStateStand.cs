@@ -105,7 +105,7 @@ public class PlayerStateStand : PlayerStateMotion {
     }
 
     public override int GetState() {
-        return 1;
+        return (int)Player.State.Stand;
     }
 
 }
