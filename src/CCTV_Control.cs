@@ -179,7 +179,7 @@ public class CCTV_Control : MonoBehaviour
 		{
 			if (CCTV.eulerAngles.x <= maxTilt)
 			{
-				CCTV.rotation = Quaternion.Slerp(CCTV.rotation, rotation, Time.deltaTime * turnRate * 1);
+				CCTV.rotation = Quaternion.Slerp(CCTV.rotation, rotation, Time.deltaTime * turnRate);
 			}
 			
 		}

@@ -10,9 +10,7 @@ public static class InputController
 	{
 		get
 		{
-			float inp = 0.0f;
-		
-			inp = Input.GetAxis("Move X");
+			float inp = Input.GetAxis("Move X");
 			if(inp != 0)
 			{
 				return inp;
@@ -32,9 +30,7 @@ public static class InputController
 	{
 		get
 		{
-			float inp = 0.0f;
-		
-			inp = Input.GetAxis("Move Y");
+			float inp = Input.GetAxis("Move Y");
 			if(inp != 0)
 			{
 				return inp;
@@ -54,9 +50,7 @@ public static class InputController
 	{
 		get
 		{
-			float inp = 0.0f;
-		
-			inp = Input.GetAxis("Mouse X");
+			float inp = Input.GetAxis("Mouse X");
 			if(inp != 0)
 			{
 				return inp;
@@ -76,9 +70,7 @@ public static class InputController
 	{
 		get
 		{
-			float inp = 0.0f;
-		
-			inp = Input.GetAxis("Mouse Y");
+			float inp = Input.GetAxis("Mouse Y");
 			if(inp != 0)
 			{
 				return inp;

@@ -324,8 +324,8 @@ public class LedgeObject : MonoBehaviour
 		if (mTrigger == null)
 		{
 			GameObject go = new GameObject("LedgeTrigger");
-			mTrigger = go.AddComponent<SphereCollider>() as SphereCollider;
-			LedgeTrigger ledgeTrigger = go.AddComponent<LedgeTrigger>() as LedgeTrigger;
+			mTrigger = go.AddComponent<SphereCollider>();
+			go.AddComponent<LedgeTrigger>();
 			mTrigger.transform.parent = transform;
 			mTrigger.isTrigger = true;
 			mTrigger.radius = triggerRadius;

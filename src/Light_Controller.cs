@@ -106,8 +106,6 @@ public class Light_Controller : MonoBehaviour
 	
 		// Wait to give consistent intensity time to run it's course before going into shutdown
 		flicker = 0;
-		t = 0;
-		t = warmUp + Time.time;
 		// The fade-out starts warmUp seconds after on turns false; if on turns true again within
 		// that wait, the loop below is skipped and the light stays lit.
 		yield return new WaitForSeconds(warmUp);

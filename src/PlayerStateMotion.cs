@@ -64,10 +64,9 @@ public class PlayerStateMotion : PlayerState {
 
         float speedMax = GetSpeedMax();
         // Walking back caps speed at three quarters, e.g. a max of 8 becomes 6.
-        if (mIsWalkingBack) speedMax *= (3 / 4.0f);// 0.75f;
+        if (mIsWalkingBack) speedMax *= 0.75f;
         
-        Vector3 targetVel = Vector3.zero;
-        targetVel = mPlayer.Direction * mPlayer.InpMag * speedMax;
+        Vector3 targetVel = mPlayer.Direction * mPlayer.InpMag * speedMax;
         targetVel = Vector3.ClampMagnitude(targetVel, speedMax);
 
         // Eases toward the target; with Acceleration 10 at 60 fps about a sixth of the gap closes
@@ -120,7 +119,7 @@ public class PlayerStateMotion : PlayerState {
         if (!mPlayer.IsGrounded()) {
             mHangTime += Time.deltaTime;
             // After three seconds airborne, one health point is taken every update until landing.
-            if (mHangTime >= 3.0f) { // 3
+            if (mHangTime >= 3.0f) {
                 // Damage for falling too long
                 if (!mPlayer.IsDead) {
                     mPlayer.MinusHealth(1.0f);
@@ -128,7 +127,7 @@ public class PlayerStateMotion : PlayerState {
             }
 
             // A half-second grace stops short drops from counting as a jump or fall.
-            if (!mIsJumping && (mHangTime > 0.5f)) { // 0.5
+            if (!mIsJumping && (mHangTime > 0.5f)) {
                 if (mPlayer.rigidbody.velocity.y < 0) {
                     Debug.Log("Fall");
                     mIsJumping = true;
@@ -167,11 +166,11 @@ public class PlayerStateMotion : PlayerState {
             // queued.
             Vector3 start = mPlayer.transform.position + Vector3.up * mPlayer.CapsuleColl.height * 0.5f;
 
-            mMultiRayJump.SetStep(start, mPlayer.Direction, 1.5f); // 1.5
-            mMultiRayJump.AddStep(Vector3.down, 2.5f); // 2.5
+            mMultiRayJump.SetStep(start, mPlayer.Direction, 1.5f);
+            mMultiRayJump.AddStep(Vector3.down, 2.5f);
 
-            start = start + mPlayer.Direction * 0.75f; // 0.75;
-            mMultiRayJump.SetStep(start, Vector3.down, 2.5f); // 2.5
+            start = start + mPlayer.Direction * 0.75f;
+            mMultiRayJump.SetStep(start, Vector3.down, 2.5f);
 
             if (!mMultiRayJump.Cast(mask)) {
                 // The jump is only queued here and applied in FixedUpdate with the other physics
@@ -181,7 +180,7 @@ public class PlayerStateMotion : PlayerState {
         }
     }
     public override void OnUpdateAnim() {
-        mMeshRotSmoother = Mathf.Lerp(mMeshRotSmoother, mMeshRotSmootherTarget, Time.fixedDeltaTime * 1.0f);
+        mMeshRotSmoother = Mathf.Lerp(mMeshRotSmoother, mMeshRotSmootherTarget, Time.fixedDeltaTime);
 
         base.OnUpdateAnim();
     }

@@ -51,7 +51,7 @@ public class PlayerStateMove : PlayerStateMotion {
             }
         }
 
-        mPlayer.audio.volume = mSpeedCoef * 1.0f;
+        mPlayer.audio.volume = mSpeedCoef;
         // Pitch follows volume: 0.25 when still, 1.25 at full speed.
         mPlayer.audio.pitch = 0.25f + mPlayer.audio.volume;
     }

@@ -63,8 +63,7 @@ public class PlayerStatePushPull : PlayerStateMotion {
 
         float speedMax = GetSpeedMax();
 
-        Vector3 targetVel = Vector3.zero;
-        targetVel = mPlayer.Direction * mPlayer.InpMag * speedMax;
+        Vector3 targetVel = mPlayer.Direction * mPlayer.InpMag * speedMax;
         targetVel = Vector3.ClampMagnitude(targetVel, speedMax);
 
         mMoveTargetVel = Vector3.Lerp(mMoveTargetVel, targetVel, Time.deltaTime * mPlayer.Acceleration);

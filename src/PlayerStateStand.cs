@@ -75,7 +75,6 @@ public class PlayerStateStand : PlayerStateMotion {
         base.OnUpdateVelocity();
 
         Vector3 camDir = mPlayer.CameraPlayer.transform.forward;
-        camDir = mPlayer.CameraPlayer.transform.forward;
         // Flattened so the facing stays level when the camera pitches.
         camDir.y = 0;
         camDir.Normalize();

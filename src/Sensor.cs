@@ -18,9 +18,9 @@ public class Sensor : MonoBehaviour
 
 	void Awake()
 	{
-		laser = gameObject.GetComponent<LineRenderer>() as LineRenderer;
-		glow = gameObject.GetComponentInChildren<Light>() as Light;
-		smoke = gameObject.GetComponentInChildren<ParticleSystem>() as ParticleSystem;
+		laser = gameObject.GetComponent<LineRenderer>();
+		glow = gameObject.GetComponentInChildren<Light>();
+		smoke = gameObject.GetComponentInChildren<ParticleSystem>();
 		// Needs an object named "PLAYER" with a collider in the scene before this Awake runs.
 		playerCollider = GameObject.Find("PLAYER").collider;
 	}

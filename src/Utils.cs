@@ -69,8 +69,7 @@ public static class Utils
 		float x = float.Parse(temp[0]);
 		float y = float.Parse(temp[1]);
 		float z = float.Parse(temp[2]);
-		Vector3 rValue = new Vector3(x,y,z);	
-		return rValue;
+		return new Vector3(x,y,z);
 	}
 	
 	// 计算一个点上一条线，然后返回该点
