@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// Job 8: checkpoints save the spawn pose and daylight, and a death reload respawns there.
+/// Checkpoints save the spawn pose and daylight, and a death reload respawns there.
 public class CheckpointTests : TestBase
 {
 	static readonly Vector3 mSpawnPos = new Vector3(1f, 0f, 4f);

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// Jobs 3 and 4: ladders and ledges, and the rules they rest on.
+/// Ladders and ledges, and the rules they rest on.
 public class ClimbTests : TestBase
 {
 	static Player P { get { return Player.Instance; } }

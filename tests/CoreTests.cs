@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// Jobs that rest on the core alone: pause (9), start menu and fade (14), saving and loading (8).
+/// What rests on the core alone: pause, start menu and fade, saving and loading.
 public class CoreTests : TestBase
 {
 	static bool PausedLabel()

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 15: Player_M, the mouse-driven controller, in a scene of floors, a loose crate and a
+/// Player_M, the mouse-driven controller, in a scene of floors, a loose crate and a
 /// platform, driven by the mouse.
 /// </summary>
 public class PlayerMTests : TestBase

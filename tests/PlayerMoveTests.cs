@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// Jobs 1 and 2: walking, looking, jumping, falling and crouching, through Player, its states and
+/// Walking, looking, jumping, falling and crouching, through Player, its states and
 /// CameraPlayer.
 public class PlayerMoveTests : TestBase
 {

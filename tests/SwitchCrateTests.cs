@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// Lever switches and their movers (job 5), crates pushed and pulled (job 6).
+/// Lever switches and their movers, crates pushed and pulled.
 public class SwitchCrateTests : TestBase
 {
 	static Switch_Mover mLever;

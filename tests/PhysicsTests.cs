@@ -3,10 +3,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 10 (kill collider), 12 (Trigger_Activator, Reverb_Trigger), 13 (physics props) and 17
-/// (EdgeDetector), each run from its start in a scene built here.
+/// The kill collider, Trigger_Activator and Reverb_Trigger, the physics props and EdgeDetector,
+/// each run from its start in a scene built here.
 /// </summary>
-public class PhysicsJobsTests : TestBase
+public class PhysicsTests : TestBase
 {
 	/// Records the messages the props send.
 	class Receiver : MonoBehaviour

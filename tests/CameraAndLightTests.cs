@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// Jobs 10 (laser, security camera), 11 (day and night), 13 (CameraShake), 16 (image effects).
-public class EngineJobsTests : TestBase
+/// Hazards (laser, security camera), day and night, CameraShake and image effects.
+public class CameraAndLightTests : TestBase
 {
 	/// A floor, the player and the managers.
 	static Player Level(Vector3 at)
